@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Xml;
+using Android.Content.Res;
+using static System.Net.Mime.MediaTypeNames;
+using static Android.Provider.Telephony;
+using static Android.Webkit.WebSettings;
+using Android.Media;
+using Android.OS;
+using Android.Webkit;
+using Android.Content.PM;
+using CharSequence = Java.Lang.ICharSequence;
+using AndroidX.RecyclerView.Widget;
+using Java.Lang;
+using Android.Views;
+using Android.Graphics;
+using AndroidX.DynamicAnimation;
+using Java.Util.Logging;
+using Android.Content;
+using Android.Preferences;
+using Android.Database;
+using AndroidX.Preference;
+using Android.Service.Voice;
+using AndroidX.Browser.Trusted;
+using AndroidX.AppCompat.Widget;
+using Xamarin.Forms;
+using Android.Widget;
+using static Android.Content.ClipData;
+using static Android.Provider.Contacts;
+using static AndroidX.DynamicAnimation.SpringAnimation;
+using Android.App;
+using static Android.Icu.Text.CaseMap;
+
+namespace com.jalletix.prog
+{
+    public class ReadXml
+    {
+        public string FileXml { get; set; }
+        public int OrderId { get; set; }
+        public Android.Content.Res.Resources Res { get; set; }
+        public string PackageName { get; set; }
+        public ThemaBooks ReaderBooksXml()
+        {
+            try
+            {
+                int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
+                XmlReader route = Res.GetXml(myResource);
+                var xmlDoc = new XmlDocument();
+                xmlDoc.Load(route);
+                var theme = xmlDoc.SelectSingleNode("//data").SelectNodes("theme")[OrderId];
+                var thema = new ThemaBooks(theme);
+                return thema;
+            }
+            catch (XmlException e)
+            {
+                e.Message.ToString();
+                return null;
+            }
+            catch (IOException e)
+            {
+                e.Message.ToString();
+                return null;
+            }
+        }
+        public void ReaderXml()
+        {
+            try
+            {
+                int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
+                XmlReader route = Res.GetXml(myResource);
+                var xmlDoc = new XmlDocument();
+                xmlDoc.Load(route);
+                var nodes = xmlDoc.SelectNodes("//data")[OrderId].SelectNodes("item");
+                foreach (XmlElement xnode in nodes)
+                {
+                    XmlNode name = xnode.SelectSingleNode("name");
+                    name.InnerText = "Android 2";
+                }
+                XmlWriter writer = XmlWriter.Create(System.Console.Out);
+                writer.WriteNode(route, false);
+                
+            }
+            catch (XmlException e)
+            {
+                e.Message.ToString();
+            }
+            catch (IOException e)
+            {
+                e.Message.ToString();
+            }
+        }
+    }
+}

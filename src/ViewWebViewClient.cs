@@ -1,0 +1,73 @@
+using System;
+using Android.Content;
+using Android.Graphics;
+using Android.Webkit;
+using Android.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using static Android.Provider.Telephony;
+using Android.Net;
+using static Android.Widget.TableRow;
+using Xamarin.Essentials;
+using System.IO;
+using Android.Views;
+using Android.Preferences;
+using static Android.Net.Wifi.WifiEnterpriseConfig;
+using static Android.Preferences.PreferenceActivity;
+using static Android.Provider.SyncStateContract;
+using static Android.Provider.Settings;
+using static Android.Webkit.WebView;
+using static Java.Util.Concurrent.Flow;
+using AWebView = Android.Webkit.WebView;
+
+namespace com.jalletix.prog
+{
+    public class ViewWebViewClient : WebViewClient, IValueCallback
+    {
+        public CustomWebView Element { get; set; }
+        public Context Context { get; set; }
+        public string Path { get; set; }
+        public ViewWebViewClient(AWebView view)
+        {
+     
+            view.Settings.JavaScriptEnabled = true;
+        }
+        public void OnReceiveValue(Java.Lang.Object value)
+        {
+            
+        }
+        [System.Obsolete("OldMethod")]
+        public override bool ShouldOverrideUrlLoading(AWebView view, string url)
+        {
+            view.LoadDataWithBaseURL(Path, url, "text/html", "UTF-8", null);
+            return true;
+        }
+        public override void OnPageCommitVisible(AWebView view, string url)
+        {
+           
+            base.OnPageCommitVisible(view, url);
+        }
+        public override void OnLoadResource(AWebView view, string url)
+        {
+            base.OnLoadResource(view, url);
+        }
+        public override void OnPageStarted(AWebView view, string url, Android.Graphics.Bitmap favicon)
+        {
+            base.OnPageStarted(view, url, favicon);
+        }
+        public override void OnPageFinished(AWebView view, string url)
+        {
+            base.OnPageFinished(view, url);
+            Toast.MakeText(Context, "OnPageFinished", ToastLength.Short).Show();
+            view.ScrollY = Element.FindScrollY;
+        }
+        public override WebResourceResponse ShouldInterceptRequest(AWebView view, IWebResourceRequest request)
+        {
+            return base.ShouldInterceptRequest(view, request);
+        }
+        public override void DoUpdateVisitedHistory(AWebView view, string url, bool isReload)
+        {
+            base.DoUpdateVisitedHistory(view, url, isReload);
+        }
+    }
+}
