@@ -12,6 +12,7 @@ using Xamarin.Forms.Platform.Android;
 using FB2Library;
 using ICharSequence = Java.Lang.ICharSequence;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(com.jalletix.prog.CustomMapRenderer))]
 namespace com.jalletix.prog
 {
     public class CustomMapRenderer : NavigationRenderer

@@ -10,16 +10,14 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Preferences;
 using AWebView = Android.Webkit.WebView;
-using Java.Util;
 using Android.Content.Res;
 using AndroidX.AppCompat.Widget;
 using Java.Interop;
 using Java.Lang;
-using Java.Net;
-using Google.Android.Material.Dialog;
 using static Android.Preferences.PreferenceActivity;
 using Android.App;
 
+[assembly: ExportRenderer(typeof(com.jalletix.prog.CustomWebView), typeof(com.jalletix.prog.CustomWebViewRenderer))]
 namespace com.jalletix.prog
 {
     public class JsObject : Java.Lang.Object, IRunnable

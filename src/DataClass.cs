@@ -7,7 +7,6 @@ using System.Net.Http;
 using Android.Net;
 using Android.Widget;
 using Android.Graphics;
-using static Android.Widget.PopupMenu;
 using Android.Content;
 using System.Xml.Serialization;
 using Android.Runtime;

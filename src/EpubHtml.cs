@@ -8,7 +8,6 @@ using Android.Text;
 using Android.Widget;
 using Java.Interop;
 using Xamarin.Forms;
-using JalleTix.Tables;
 using Android.Preferences;
 
 using Android.Text.Style;
@@ -16,17 +15,12 @@ using Android.Graphics;
 
 using Android.Util;
 
-using Android.Text.Method;
 
-using Java.Lang.Ref;
 
-using AndroidX.Fragment.App;
 using System.Text.RegularExpressions;
 using System.Text;
 using System.Globalization;
 using System.Threading;
-using Xamarin.Essentials;
-using AndroidX.DrawerLayout.Widget;
 
 namespace com.jalletix.prog
 {

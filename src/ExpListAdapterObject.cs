@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -15,7 +14,6 @@ using StringBuilder = System.Text.StringBuilder;
 using Android.Util;
 using static Android.Views.ViewGroup;
 using System.Collections;
-using static Android.Graphics.Paint;
 
 namespace com.jalletix.prog
 {

@@ -6,14 +6,10 @@ using System.Xml.Linq;
 using System.Xml;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Essentials;
 using Newtonsoft.Json.Linq;
-using Java.Security.Acl;
 using Java.Lang;
 using Android.Content;
 using Android.Preferences;
-using Java.Util;
-using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 using System.Net.Mail;
 using Java.IO;
 using System.IO;
@@ -21,9 +17,6 @@ using SQLite;
 using Android.Views.Animations;
 using System.Xml.Schema;
 using System.Net.Mime;
-using static Android.Icu.Text.CaseMap;
-using Android.Text.Method;
-using Android.Opengl;
 
 
 namespace com.jalletix.prog

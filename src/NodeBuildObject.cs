@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Views;
 using Android.Widget;
-using static Android.Widget.PopupMenu;
 using Environment = System.Environment;
-using Android.Renderscripts;
 
 namespace com.jalletix.prog
 {

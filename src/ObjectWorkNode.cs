@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using static Android.Widget.PopupMenu;
 
 namespace com.jalletix.prog
 {

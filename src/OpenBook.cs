@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Java.Lang;
-using static Android.Widget.PopupMenu;
 
 namespace com.jalletix.prog
 {

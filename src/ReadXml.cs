@@ -3,9 +3,7 @@ using System.IO;
 using System.Xml;
 using Android.Content.Res;
 using static System.Net.Mime.MediaTypeNames;
-using static Android.Provider.Telephony;
 using static Android.Webkit.WebSettings;
-using Android.Media;
 using Android.OS;
 using Android.Webkit;
 using Android.Content.PM;
@@ -14,22 +12,12 @@ using AndroidX.RecyclerView.Widget;
 using Java.Lang;
 using Android.Views;
 using Android.Graphics;
-using AndroidX.DynamicAnimation;
-using Java.Util.Logging;
 using Android.Content;
 using Android.Preferences;
-using Android.Database;
-using AndroidX.Preference;
-using Android.Service.Voice;
-using AndroidX.Browser.Trusted;
 using AndroidX.AppCompat.Widget;
 using Xamarin.Forms;
 using Android.Widget;
-using static Android.Content.ClipData;
-using static Android.Provider.Contacts;
-using static AndroidX.DynamicAnimation.SpringAnimation;
 using Android.App;
-using static Android.Icu.Text.CaseMap;
 
 namespace com.jalletix.prog
 {

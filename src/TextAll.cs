@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportRenderer(typeof(com.jalletix.prog.MyLabel), typeof(com.jalletix.prog.MyLabelRender))]
 namespace com.jalletix.prog
 {
    public class TextAll

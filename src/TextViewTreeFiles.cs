@@ -1,4 +1,3 @@
-using static Android.Widget.PopupMenu;
 using Android.Views;
 using Android.Widget;
 

@@ -16,12 +16,6 @@ using AndroidX.AppCompat.App;
 using Android.Views;
 using FB2Library.Elements;
 using AndroidX.RecyclerView.Widget;
-using Google.Android.Material.Tabs;
-using Xamarin.Essentials;
-using static Android.Content.ClipData;
-using AndroidX.DrawerLayout.Widget;
-using Google.Android.Material.NavigationRail;
-using Google.Android.Material.Navigation;
 using Uri = Android.Net.Uri;
 using AlertDialog = Android.App.AlertDialog;
 

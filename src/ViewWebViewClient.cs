@@ -5,19 +5,13 @@ using Android.Webkit;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using static Android.Provider.Telephony;
 using Android.Net;
-using static Android.Widget.TableRow;
-using Xamarin.Essentials;
 using System.IO;
 using Android.Views;
 using Android.Preferences;
-using static Android.Net.Wifi.WifiEnterpriseConfig;
 using static Android.Preferences.PreferenceActivity;
-using static Android.Provider.SyncStateContract;
 using static Android.Provider.Settings;
 using static Android.Webkit.WebView;
-using static Java.Util.Concurrent.Flow;
 using AWebView = Android.Webkit.WebView;
 
 namespace com.jalletix.prog

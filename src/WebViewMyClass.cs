@@ -7,7 +7,6 @@ using Android.Util;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
-using Xamarin.Essentials;
 using Java.Interop;
 
 namespace com.jalletix.prog
