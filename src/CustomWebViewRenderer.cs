@@ -42,8 +42,9 @@ namespace com.jalletix.prog
         }
 
         [Export("RowsStr")]
+        [JavascriptInterface]
         [System.Obsolete]
-        public void RowsStr(string sizeHight, string file)
+        public void RowsStr(float sizeHight, string file, float height, int str, float hpage)
         {
             dialogPr.Dismiss();
             try

@@ -164,6 +164,7 @@ namespace com.jalletix.prog
                     ContentText.Add(new ContentHtml { HtmlString = txtAll.ToString(), KeyHtml = keyName, Id = ContentText.Count, CountCharAll = countCharAll, CountChar = countChar, ContentName = contentName });
                 }
 
+                HtmLString = string.Concat(ContentText.ConvertAll(x => x.HtmlString));
             }
             catch (Exception e)
             {

@@ -201,6 +201,8 @@ namespace com.jalletix.prog
                             LinkContent(File.Bodies[1].Sections[j].Content, "#" + File.Bodies[1].Sections[j].ID);
                         }
                     }
+
+                    HtmLString = string.Concat(ContentText.ConvertAll(x => x.HtmlString));
                 }
             }
             catch (Exception ex)

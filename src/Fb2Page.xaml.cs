@@ -95,7 +95,7 @@ namespace com.jalletix.prog
                 FileFb2 = await ReadFB2FileStreamAsync(stream);
 
 
-                Fb2Html fb2HtmlMemory = new Fb2Html(context, FileFb2,null) {FileName=fileName };
+                Fb2Html fb2HtmlMemory = new Fb2Html(context, FileFb2, StylePage.FromPreferences(context, prefs)) {FileName=fileName, SizePref = Convert.ToInt32(prefs.GetString("pref_text_size", "8")) };
                 
                 fb2HtmlMemory.SetHtmlText();
 
@@ -320,9 +320,9 @@ namespace com.jalletix.prog
         {
             try
             {
-                var input =context.Assets.Open(fileName);
+                var input =context.Assets.Open(path == "file:///android_asset/Content/" ? "Content/" + fileName : fileName);
 
-                string str = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads) + "/" + fileName;
+                string str = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads) + "/" + Path.GetFileName(fileName);
 
                 if (input != null)
                 {

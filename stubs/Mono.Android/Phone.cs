@@ -77,8 +77,10 @@ namespace Android.Runtime
             ResourceClass = app.GetType(designer.FullName);
             PackageName = XDocument.Load(Path.Combine(BaseDir, "Properties", "AndroidManifest.xml")).Root.Attribute("package").Value;
             StorageDir = Folder("EXTERNAL_STORAGE", "sdcard");
+            Directory.CreateDirectory(Path.Combine(StorageDir, "Download"));
             DataDir = Folder("ANDROID_DATA", "data");
             System.Environment.SetEnvironmentVariable("HOME", DataDir);
+            Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify));
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             LoadValues();
             Activities.Clear();

@@ -43,7 +43,10 @@ namespace Android.Runtime
                         text.AppendLine("   * " + item);
                     }
                     Print(alert.ContentView, text, "   ");
-                    text.AppendLine("   " + string.Join(" ", alert.Buttons.Select(b => "[" + b.Text + "]")));
+                    if (alert.Buttons.Count > 0)
+                    {
+                        text.AppendLine("   " + string.Join(" ", alert.Buttons.Select(b => "[" + b.Text + "]")));
+                    }
                 }
                 else
                 {

@@ -48,12 +48,12 @@ namespace Xamarin.Forms.Xaml
                 }
                 else if (local.Contains('.'))
                 {
-                    var method = TypeOf(element.Name.Namespace + local.Split('.')[0], callingType).GetMethod("Set" + local.Split('.')[1]);
+                    var method = TypeOf(attribute.Name.Namespace + local.Split('.')[0], callingType).GetMethod("Set" + local.Split('.')[1]);
                     method.Invoke(null, new[] { target, Convert(attribute.Value, method.GetParameters()[1].ParameterType) });
                 }
                 else if (target.GetType().GetEvent(local) is EventInfo handler)
                 {
-                    handler.AddEventHandler(target, Delegate.CreateDelegate(handler.EventHandlerType, root, local));
+                    handler.AddEventHandler(target, Delegate.CreateDelegate(handler.EventHandlerType, root, attribute.Value));
                 }
                 else
                 {
