@@ -838,7 +838,7 @@ namespace com.jalletix.prog
                         {
 
 
-                            if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf")))
+                            if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf" || ffix.Path.EndsWith(".epub"))))
                             {
                                 listFolder.Add(new TextViewTreeFiles(ffix.Path, ffix.Parent, ffix.IsFile, ffix.Name, ffix.Length()));
                             }
@@ -858,7 +858,7 @@ namespace com.jalletix.prog
                             {
 
 
-                                if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf") ))
+                                if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf" || ffix.Path.EndsWith(".epub")) ))
                                 {
                                     listFolder.Add(new TextViewTreeFiles(ffix.Path, ffix.Parent, ffix.IsFile, ffix.Name, ffix.Length()));
                                 }

@@ -154,7 +154,7 @@ namespace Android.Runtime
             }
             else
             {
-                Top.OnBackPressed();
+                Top?.OnBackPressed();
             }
         }
 
@@ -163,14 +163,20 @@ namespace Android.Runtime
             var top = Top;
             var menu = new MenuBuilder();
             top.OnCreateOptionsMenu(menu);
-            var item = menu.VisibleItems.First(i => i.Title.Contains(text, StringComparison.OrdinalIgnoreCase));
-            if (!item.Invoke())
+            var item = menu.VisibleItems.FirstOrDefault(i => i.Title.Contains(text, StringComparison.OrdinalIgnoreCase));
+            if (item == null)
+            {
+                Log("No menu item reads: " + text);
+            }
+            else if (!item.Invoke())
             {
                 top.OnOptionsItemSelected(item);
             }
         }
 
-        static bool Matches(View view, string text) => view is TextView t && t.Text.Contains(text, StringComparison.OrdinalIgnoreCase);
+        static string Describe(View view) => view is ImageView image ? image.Image ?? "" : CallDescribe(view) ?? "";
+
+        static bool Matches(View view, string text) => Describe(view).Contains(text, StringComparison.OrdinalIgnoreCase);
 
         static void Tap(string text, long holdMilliseconds)
         {
@@ -207,7 +213,14 @@ namespace Android.Runtime
                 }
                 return;
             }
-            Touch(Visible(Top.ContentView).First(v => Matches(v, text)), holdMilliseconds);
+            var views = Visible(Top?.ContentView).ToList();
+            var shown = views.FirstOrDefault(v => Describe(v) == text) ?? views.FirstOrDefault(v => Matches(v, text));
+            if (shown == null)
+            {
+                Log("Nothing shown reads: " + text);
+                return;
+            }
+            Touch(shown, holdMilliseconds);
         }
 
         // A finger on the view: the touch goes up to the first view that takes it, then the click follows.
