@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Android.Runtime;
 using com.jalletix.prog;
 using Xunit;
 
@@ -19,6 +20,25 @@ namespace JalleTix.Tests
             var rows = new DataWork().database.Table<History>().ToList();
             Assert.Equal(2, rows.Count);
             Assert.Equal("Again", rows.Single(r => r.KeyBook == "a.fb2").NameBook);
+        }
+
+        [Fact]
+        public void LauncherListsTheHistoryNewestFirstAndDeletesAnEntryFromItsMenu()
+        {
+            Device.Boot();
+            var dataWork = new DataWork();
+            dataWork.SaveItemHistory(new History { KeyBook = "old.fb2", NameBook = "Old Book", DirName = "/books/", DateOpen = DateTime.Now.AddDays(-1) });
+            dataWork.SaveItemHistory(new History { KeyBook = "new.fb2", NameBook = "New Book", DirName = "/books/", DateOpen = DateTime.Now });
+            Phone.Launch();
+
+            string screen = Device.Do();
+            Assert.True(screen.IndexOf("New Book") < screen.IndexOf("Old Book"));
+            Assert.Equal(1280, Phone.Prefs.GetInt("AvailHeight", 0));
+
+            screen = Device.Do("tap ⋮", "tap Delete");
+            Assert.DoesNotContain("New Book", screen);
+            Assert.Contains("Old Book", screen);
+            Assert.Equal("old.fb2", new DataWork().database.Table<History>().Single().KeyBook);
         }
     }
 }
