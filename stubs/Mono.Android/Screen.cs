@@ -140,7 +140,7 @@ namespace Android.Runtime
             return Screen();
         }
 
-        static WebView TopWebView() => Visible(Top.ContentView).OfType<WebView>().Last();
+        static WebView TopWebView() => Visible(Top?.ContentView).OfType<WebView>().LastOrDefault() ?? throw new InvalidOperationException("No web view is shown");
 
         static void Back()
         {
