@@ -39,6 +39,12 @@ namespace com.jalletix.prog
         protected override void OnResume()
         {
             base.OnResume();
+            ShowHistory();
+        }
+
+        [Obsolete]
+        private void ShowHistory()
+        {
             ShowHistory(recyclerHor, LinearLayoutManager.Horizontal);
             ShowHistory(recyclerHistory, LinearLayoutManager.Vertical);
         }
@@ -67,7 +73,7 @@ namespace com.jalletix.prog
                 if (e.ItemEventArgsItem.Item.ItemId == Resource.Id.itemDelete)
                 {
                     new DataWork().DeleteItem(adapter.ListItems[e.Threshold].Id);
-                    OnResume();
+                    ShowHistory();
                 }
             };
             recycler.SetLayoutManager(layoutManager);

@@ -93,19 +93,20 @@ namespace BookServer
             }
         }
 
-        private static JasonRead Book(string folder, string id)
+        // The answer of a JasonRead: one BookServer whose Content is a zip of the file.
+        private static object Book(string folder, string id)
         {
             (TreeViewBookServer node, FileSystemInfo info) = Tree(folder).Find(e => e.Node.IsFile == 1 && e.Node.ID.ToString() == id);
             if (node == null)
             {
-                return new JasonRead { Success = 0, Message = "No book with ID " + id };
+                return new { Success = 0, Message = "No book with ID " + id };
             }
             MemoryStream zip = new MemoryStream();
             using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
             {
                 archive.CreateEntryFromFile(info.FullName, info.Name);
             }
-            BookServer book = new BookServer
+            var book = new
             {
                 BookName = Path.GetFileNameWithoutExtension(info.Name),
                 DateUpdate = info.LastWriteTime,
@@ -113,24 +114,8 @@ namespace BookServer
                 Id = node.ID,
                 NameType = node.TypeFileName
             };
-            return new JasonRead { Success = 1, Book = new List<BookServer> { book } };
+            return new { Success = 1, Book = new[] { book } };
         }
-    }
-
-    internal class JasonRead
-    {
-        public int Success { get; set; }
-        public string Message { get; set; }
-        public List<BookServer> Book { get; set; }
-    }
-
-    internal class BookServer
-    {
-        public string BookName { get; set; }
-        public DateTime DateUpdate { get; set; }
-        public byte[] Content { get; set; }
-        public int Id { get; set; }
-        public string NameType { get; set; }
     }
 
     internal class TreeViewBookServer
@@ -142,6 +127,5 @@ namespace BookServer
         public int TypeFile { get; set; }
         public string TypeFileName { get; set; }
         public string Description { get; set; }
-        public int DeleteBook { get; set; }
     }
 }

@@ -63,12 +63,6 @@ namespace AndroidX.AppCompat.View.Menu
         }
 
         public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
-
-        public IMenuItem FindItem(int id) => items.FirstOrDefault(i => i.ItemId == id);
-
-        public int Size() => items.Count;
-
-        public IMenuItem GetItem(int index) => items[index];
     }
 }
 
@@ -78,13 +72,11 @@ namespace AndroidX.AppCompat.Widget
     {
         public class MenuItemClickEventArgs : EventArgs
         {
-            public MenuItemClickEventArgs(bool handled, IMenuItem item)
+            public MenuItemClickEventArgs(IMenuItem item)
             {
-                Handled = handled;
                 Item = item;
             }
 
-            public bool Handled { get; set; }
             public IMenuItem Item { get; }
         }
 
@@ -103,7 +95,7 @@ namespace AndroidX.AppCompat.Widget
         public void Click(IMenuItem item)
         {
             Phone.Popup = null;
-            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(true, item));
+            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
         }
     }
 }
@@ -134,21 +126,11 @@ namespace AndroidX.RecyclerView.Widget
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
 
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
-
-            public void NotifyDataSetChanged()
-            {
-            }
-        }
-
-        public RecyclerView(Context context) : base(context)
-        {
         }
 
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public Adapter GetAdapter() => adapter;
 
         Adapter adapter;
         List<Android.Views.View> rows = new List<Android.Views.View>();
@@ -191,10 +173,6 @@ namespace AndroidX.RecyclerView.Widget
     {
         public const int Horizontal = 0;
         public const int Vertical = 1;
-
-        public LinearLayoutManager(Context context) : this(context, Vertical, false)
-        {
-        }
 
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
         {

@@ -112,7 +112,6 @@ namespace Android.Content.PM
 {
     public enum Permission
     {
-        Denied = -1,
         Granted = 0
     }
 
@@ -168,7 +167,6 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        NewTask = 0x10000000,
         ClearTask = 0x8000
     }
 
@@ -231,13 +229,7 @@ namespace Android.Content
         public string Action { get; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
-
-        public Intent SetFlags(ActivityFlags flags)
-        {
-            Flags = flags;
-            return this;
-        }
+        public Intent SetFlags(ActivityFlags flags) => this;
 
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
@@ -266,7 +258,6 @@ namespace Android.Content
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor Remove(string key);
         bool Commit();
-        void Apply();
     }
 
     public interface ISharedPreferences
@@ -276,7 +267,6 @@ namespace Android.Content
         string GetString(string key, string defValue);
         ISharedPreferencesEditor Edit();
         void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
-        void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
     }
 
     // The one preference store of the app, kept in a file of its data folder.
@@ -315,8 +305,6 @@ namespace Android.Content
             }
         }
 
-        public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) => listeners.Remove(listener);
-
         class Editor : ISharedPreferencesEditor
         {
             readonly SharedPreferences owner;
@@ -344,8 +332,6 @@ namespace Android.Content
                 changes[key] = null;
                 return this;
             }
-
-            public void Apply() => Commit();
 
             public bool Commit()
             {
@@ -392,7 +378,6 @@ namespace Android.App
 
     public enum Result
     {
-        Canceled = 0,
         Ok = -1
     }
 
@@ -404,10 +389,18 @@ namespace Android.App
     public class ActionBar : Java.Lang.Object
     {
         public string Title { get; set; }
-        public Java.Lang.ICharSequence TitleFormatted { get; set; }
-        public Java.Lang.ICharSequence SubtitleFormatted { get; set; }
+        public string Subtitle { get; private set; }
         public bool IsShowing { get; private set; } = true;
-        public bool ShowTitle { get; private set; } = true;
+
+        public Java.Lang.ICharSequence TitleFormatted
+        {
+            set => Title = value.ToString();
+        }
+
+        public Java.Lang.ICharSequence SubtitleFormatted
+        {
+            set => Subtitle = value.ToString();
+        }
 
         public void Show() => IsShowing = true;
 
@@ -417,7 +410,9 @@ namespace Android.App
         {
         }
 
-        public void SetDisplayShowTitleEnabled(bool showTitle) => ShowTitle = showTitle;
+        public void SetDisplayShowTitleEnabled(bool showTitle)
+        {
+        }
 
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
         {
@@ -439,15 +434,9 @@ namespace Android.App
         public MenuInflater MenuInflater => new MenuInflater();
         public View ContentView => contentView;
 
-        public string Title
-        {
-            get => ActionBar.Title;
-            set => ActionBar.Title = value;
-        }
-
         internal void PerformCreate()
         {
-            Title = Phone.Value(GetType().GetCustomAttribute<ActivityAttribute>()?.Label);
+            ActionBar.Title = Phone.Value(GetType().GetCustomAttribute<ActivityAttribute>()?.Label);
             OnCreate(null);
             if (!IsFinishing)
             {
@@ -605,16 +594,11 @@ namespace Android.App
             Context = context;
         }
 
-        public Dialog(Context context, int themeResId) : this(context)
-        {
-        }
-
         public Context Context { get; }
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
         public Window Window { get; } = new Window();
         public View ContentView { get; protected set; }
         public string Title { get; protected set; }
-        public bool Cancelable { get; set; } = true;
 
         public void SetContentView(View view) => ContentView = view;
 
@@ -666,11 +650,7 @@ namespace Android.App
 
             public Builder SetIcon(Drawable icon) => this;
 
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.Cancelable = cancelable;
-                return this;
-            }
+            public Builder SetCancelable(bool cancelable) => this;
 
             public Builder SetView(View view)
             {
@@ -717,7 +697,7 @@ namespace Android.App
 
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
         {
-            var dialog = new ProgressDialog(context) { Title = title, Message = message, Cancelable = cancelable };
+            var dialog = new ProgressDialog(context) { Title = title, Message = message };
             dialog.Show();
             return dialog;
         }

@@ -53,13 +53,6 @@ namespace Java.Lang
 
     public class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
-        public Throwable(string message) : base(message)
-        {
-        }
     }
 
     public class Exception : Throwable
@@ -141,13 +134,11 @@ namespace Java.IO
         public string Parent => Path == "/" ? null : System.IO.Path.GetDirectoryName(Path);
         public File ParentFile => Parent == null ? null : new File(Parent);
         public bool IsFile => System.IO.File.Exists(Path);
-        public bool IsDirectory => System.IO.Directory.Exists(Path);
-
         public long Length() => IsFile ? new System.IO.FileInfo(Path).Length : 0;
 
         public File[] ListFiles()
         {
-            return IsDirectory ? System.IO.Directory.GetFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
+            return System.IO.Directory.Exists(Path) ? System.IO.Directory.GetFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
         }
 
         public override string ToString() => Path;

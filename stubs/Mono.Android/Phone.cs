@@ -251,10 +251,6 @@ namespace Android.Runtime
             {
                 return strings[text.Substring(8)];
             }
-            if (text != null && text.StartsWith("@array/"))
-            {
-                return string.Join(",", arrays[text.Substring(7)]);
-            }
             return text;
         }
 

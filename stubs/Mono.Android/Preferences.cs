@@ -24,14 +24,6 @@ namespace Android.Preferences
     {
         public class PreferenceClickEventArgs : EventArgs
         {
-            public PreferenceClickEventArgs(bool handled, Preference preference)
-            {
-                Handled = handled;
-                Preference = preference;
-            }
-
-            public bool Handled { get; set; }
-            public Preference Preference { get; }
         }
 
         internal XElement Element;
@@ -70,7 +62,7 @@ namespace Android.Preferences
                     builder.SetView(edit).SetPositiveButton("OK", (s, e) => Store(edit.Text)).Show();
                     break;
                 default:
-                    PreferenceClick?.Invoke(this, new PreferenceClickEventArgs(true, this));
+                    PreferenceClick?.Invoke(this, new PreferenceClickEventArgs());
                     break;
             }
         }
@@ -90,7 +82,7 @@ namespace Android.Preferences
 
         public void AddPreferencesFromResource(int preferencesResId)
         {
-            list = new LinearLayout(Activity) { Orientation = Orientation.Vertical };
+            list = new LinearLayout(Activity);
             foreach (var element in XDocument.Load(Phone.ResourceFile(preferencesResId)).Root.Elements())
             {
                 var preference = new Preference { Element = element, Row = new TextView(Activity) { Tag = new PreferenceTag() } };

@@ -25,8 +25,7 @@ namespace Android.Runtime
             }
             if (top.ActionBar.IsShowing)
             {
-                string title = top.ActionBar.TitleFormatted?.ToString() ?? top.Title;
-                text.AppendLine($"== {title}{(top.ActionBar.SubtitleFormatted == null ? "" : " / " + top.ActionBar.SubtitleFormatted)} ==");
+                text.AppendLine($"== {top.ActionBar.Title}{(top.ActionBar.Subtitle == null ? "" : " / " + top.ActionBar.Subtitle)} ==");
             }
             Print(top.ContentView, text, "");
             foreach (var dialog in Dialogs)
@@ -229,33 +228,24 @@ namespace Android.Runtime
             View row = target;
             for (var view = target; view != null; row = view, view = view.Parent)
             {
-                bool list = view is ExpandableListView;
-                if (view.HasTouch || list)
+                if (view.HasTouch || view is ExpandableListView)
                 {
-                    var down = view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 0, 0));
+                    bool handled = view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 0, 0));
                     Wait(holdMilliseconds);
-                    var up = view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 0, 0));
-                    if ((down || up) && !list)
+                    handled |= view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 0, 0));
+                    if (view is ExpandableListView list)
+                    {
+                        list.Click(row);
+                        return;
+                    }
+                    if (handled)
                     {
                         return;
                     }
                 }
-                else
-                {
-                    Wait(0);
-                }
-                if (list)
-                {
-                    ((ExpandableListView)view).Click(row);
-                    return;
-                }
                 if (view.HasClick)
                 {
                     view.PerformClick();
-                    return;
-                }
-                if (view is AndroidX.RecyclerView.Widget.RecyclerView)
-                {
                     return;
                 }
             }

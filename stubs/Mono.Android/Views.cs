@@ -16,7 +16,6 @@ namespace Android.Util
 {
     public interface IAttributeSet
     {
-        string GetAttributeValue(string name);
     }
 
     public class DisplayMetrics : Java.Lang.Object
@@ -33,19 +32,17 @@ namespace Android.Util
         Sp = 2
     }
 
-    [Flags]
     public enum Base64Flags
     {
-        Default = 0,
-        NoWrap = 2
+        Default = 0
     }
 
     public static class Base64
     {
+        // Android's Default: lines of 76 characters, each ended by a line feed.
         public static string EncodeToString(byte[] input, Base64Flags flags)
         {
-            return flags.HasFlag(Base64Flags.NoWrap) ? Convert.ToBase64String(input)
-                : Convert.ToBase64String(input, Base64FormattingOptions.InsertLineBreaks).Replace("\r\n", "\n") + "\n";
+            return Convert.ToBase64String(input, Base64FormattingOptions.InsertLineBreaks).Replace("\r\n", "\n") + "\n";
         }
     }
 }
@@ -215,7 +212,6 @@ namespace Android.Text.Style
 {
     public enum SpanAlign
     {
-        Bottom = 0,
         Baseline = 1
     }
 
@@ -278,9 +274,7 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3
+        Up = 1
     }
 
     public class MotionEvent : Java.Lang.Object
@@ -295,8 +289,6 @@ namespace Android.Views
         public MotionEventActions Action { get; }
         public float RawX { get; }
         public float RawY { get; }
-        public float X => RawX;
-        public float Y => RawY;
     }
 
     public class View : Java.Lang.Object
@@ -325,14 +317,6 @@ namespace Android.Views
 
         public class ScrollChangeEventArgs : EventArgs
         {
-            public ScrollChangeEventArgs(int scrollX, int scrollY, int oldScrollX, int oldScrollY)
-            {
-                ScrollY = scrollY;
-                OldScrollY = oldScrollY;
-            }
-
-            public int ScrollY { get; }
-            public int OldScrollY { get; }
         }
 
         int scrollY;
@@ -347,21 +331,12 @@ namespace Android.Views
         {
         }
 
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context)
-        {
-        }
-
-        public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context)
-        {
-        }
-
         public Context Context { get; }
         public int Id { get; set; }
         public ViewGroup Parent { get; internal set; }
         public virtual ViewStates Visibility { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
-        public int PaddingLeft { get; private set; }
 
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
@@ -383,7 +358,7 @@ namespace Android.Views
 
         protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt)
         {
-            ScrollChange?.Invoke(this, new ScrollChangeEventArgs(l, t, oldl, oldt));
+            ScrollChange?.Invoke(this, new ScrollChangeEventArgs());
         }
 
         public virtual void SetOnScrollChangeListener(IOnScrollChangeListener listener)
@@ -392,7 +367,9 @@ namespace Android.Views
 
         public void SetOnTouchListener(IOnTouchListener listener) => touchListener = listener;
 
-        public void SetPadding(int left, int top, int right, int bottom) => PaddingLeft = left;
+        public void SetPadding(int left, int top, int right, int bottom)
+        {
+        }
 
         public void SetMinimumHeight(int minHeight)
         {
@@ -436,12 +413,7 @@ namespace Android.Views
 
             public LayoutParams(int width, int height)
             {
-                Width = width;
-                Height = height;
             }
-
-            public int Width { get; set; }
-            public int Height { get; set; }
         }
 
         public class MarginLayoutParams : LayoutParams
@@ -462,14 +434,6 @@ namespace Android.Views
         }
 
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs)
-        {
-        }
-
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs)
         {
         }
 
@@ -500,14 +464,6 @@ namespace Android.Views
         {
             children[index].Parent = null;
             children.RemoveAt(index);
-        }
-
-        public void RemoveView(View view)
-        {
-            if (children.Remove(view))
-            {
-                view.Parent = null;
-            }
         }
 
         public void RemoveAllViews()
@@ -543,9 +499,6 @@ namespace Android.Views
     {
         IMenuItem Add(string title);
         void RemoveItem(int id);
-        IMenuItem FindItem(int id);
-        int Size();
-        IMenuItem GetItem(int index);
     }
 
     public class MenuInflater : Java.Lang.Object
@@ -561,18 +514,6 @@ namespace Android.Views
 
     public class LayoutInflater : Java.Lang.Object
     {
-        class Attributes : IAttributeSet
-        {
-            readonly XElement element;
-
-            public Attributes(XElement element)
-            {
-                this.element = element;
-            }
-
-            public string GetAttributeValue(string name) => Attr(element, name);
-        }
-
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         readonly Context context;
 
@@ -605,7 +546,7 @@ namespace Android.Views
             var type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(t =>
                 name.Contains('.') ? string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase)
                 : t.Name == name && (t.Namespace == "Android.Widget" || t.Namespace == "Android.Views" || t.Namespace == "Android.Webkit"));
-            var view = (View)Activator.CreateInstance(type, context, new Attributes(element));
+            var view = (View)Activator.CreateInstance(type, context, null);
             view.Id = Id(Attr(element, "id"));
             if (Attr(element, "visibility") != null)
             {
@@ -614,10 +555,6 @@ namespace Android.Views
             if (view is TextView text && Attr(element, "text") != null)
             {
                 text.Text = Phone.Value(Attr(element, "text"));
-            }
-            if (view is LinearLayout linear && Attr(element, "orientation") != null)
-            {
-                linear.Orientation = Attr(element, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal;
             }
             foreach (var child in element.Elements())
             {

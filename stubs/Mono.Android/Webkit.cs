@@ -18,7 +18,6 @@ namespace Android.Webkit
 
     public enum CacheModes
     {
-        Default = -1,
         NoCache = 2
     }
 
@@ -26,7 +25,6 @@ namespace Android.Webkit
     {
         public enum RenderPriority
         {
-            Normal = 0,
             High = 1
         }
 

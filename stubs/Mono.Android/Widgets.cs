@@ -11,16 +11,9 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public enum Orientation
-    {
-        Horizontal = 0,
-        Vertical = 1
-    }
-
     public enum ToastLength
     {
-        Short = 0,
-        Long = 1
+        Short = 0
     }
 
     public class Toast : Java.Lang.Object
@@ -42,7 +35,6 @@ namespace Android.Widget
     {
         public enum BufferType
         {
-            Normal = 0,
             Spannable = 1,
             Editable = 2
         }
@@ -58,7 +50,6 @@ namespace Android.Widget
         public string Text { get; set; } = "";
         public GravityFlags Gravity { get; set; }
         public bool LinksClickable { get; set; }
-        public float TextSize { get; private set; }
 
         public Java.Lang.ICharSequence TextFormatted
         {
@@ -72,7 +63,9 @@ namespace Android.Widget
         {
         }
 
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+        }
 
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
@@ -87,10 +80,6 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context)
-        {
-        }
-
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -101,10 +90,6 @@ namespace Android.Widget
     public class EditText : TextView
     {
         public EditText(Context context) : base(context)
-        {
-        }
-
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 
@@ -159,16 +144,10 @@ namespace Android.Widget
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
-
-        public Orientation Orientation { get; set; }
     }
 
     public class RelativeLayout : ViewGroup
     {
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -258,52 +237,28 @@ namespace Android.Widget
     {
         public class ChildClickEventArgs : EventArgs
         {
-            public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+            public ChildClickEventArgs(int groupPosition, int childPosition)
             {
-                Handled = handled;
-                Parent = parent;
-                ClickedView = clickedView;
                 GroupPosition = groupPosition;
                 ChildPosition = childPosition;
-                Id = id;
             }
 
-            public bool Handled { get; set; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
             public int GroupPosition { get; }
             public int ChildPosition { get; }
-            public long Id { get; }
         }
 
         public class GroupCollapseEventArgs : EventArgs
         {
-            public GroupCollapseEventArgs(int groupPosition)
-            {
-                GroupPosition = groupPosition;
-            }
-
-            public int GroupPosition { get; }
         }
 
         public class GroupExpandEventArgs : EventArgs
         {
-            public GroupExpandEventArgs(int groupPosition)
-            {
-                GroupPosition = groupPosition;
-            }
-
-            public int GroupPosition { get; }
         }
 
         readonly HashSet<int> expanded = new HashSet<int>();
         readonly List<(View Row, int Group, int Child)> rows = new List<(View, int, int)>();
 
         public ExpandableListView(Context context) : base(context)
-        {
-        }
-
-        public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 
@@ -319,8 +274,6 @@ namespace Android.Widget
             expanded.Clear();
         }
 
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
-
         public bool ExpandGroup(int groupPosition)
         {
             bool changed = expanded.Add(groupPosition);
@@ -328,7 +281,7 @@ namespace Android.Widget
             {
                 ExpandableListAdapter.OnGroupExpanded(groupPosition);
             }
-            GroupExpand?.Invoke(this, new GroupExpandEventArgs(groupPosition));
+            GroupExpand?.Invoke(this, new GroupExpandEventArgs());
             return changed;
         }
 
@@ -339,7 +292,7 @@ namespace Android.Widget
             {
                 ExpandableListAdapter.OnGroupCollapsed(groupPosition);
             }
-            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPosition));
+            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs());
             return changed;
         }
 
@@ -382,7 +335,7 @@ namespace Android.Widget
         // A tap on one of the rows shown: a group expands or collapses, a child is clicked.
         public void Click(View row)
         {
-            var (view, group, child) = rows.First(r => r.Row == row);
+            var (_, group, child) = rows.First(r => r.Row == row);
             if (child < 0)
             {
                 if (expanded.Contains(group))
@@ -396,7 +349,7 @@ namespace Android.Widget
             }
             else
             {
-                ChildClick?.Invoke(this, new ChildClickEventArgs(true, this, view, group, child, child));
+                ChildClick?.Invoke(this, new ChildClickEventArgs(group, child));
             }
         }
     }

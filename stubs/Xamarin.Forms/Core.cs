@@ -12,7 +12,6 @@ namespace Xamarin.Forms
 {
     public enum BindingMode
     {
-        Default,
         TwoWay,
         OneWay,
         OneWayToSource
@@ -78,7 +77,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty WidthProperty = BindableProperty.Create("Width", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightProperty = BindableProperty.Create("Height", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(VisualElement), true);
 
         public double Width
         {
@@ -90,12 +88,6 @@ namespace Xamarin.Forms
         {
             get => (double)GetValue(HeightProperty);
             internal set => SetValue(HeightProperty, value);
-        }
-
-        public bool IsVisible
-        {
-            get => (bool)GetValue(IsVisibleProperty);
-            set => SetValue(IsVisibleProperty, value);
         }
     }
 
@@ -117,16 +109,14 @@ namespace Xamarin.Forms
             G = g;
             B = b;
             A = a;
-            IsDefault = false;
         }
 
         public double R { get; }
         public double G { get; }
         public double B { get; }
         public double A { get; }
-        bool IsDefault { get; set; }
 
-        public static Color Default => new Color { IsDefault = true };
+        public static Color Default => new Color(-1, -1, -1, -1);
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color Gray => new Color(0.5, 0.5, 0.5, 1);
 
@@ -140,7 +130,7 @@ namespace Xamarin.Forms
 
         public static bool operator !=(Color left, Color right) => !left.Equals(right);
 
-        public override bool Equals(object obj) => obj is Color other && other.R == R && other.G == G && other.B == B && other.A == A && other.IsDefault == IsDefault;
+        public override bool Equals(object obj) => obj is Color other && (other.R, other.G, other.B, other.A) == (R, G, B, A);
 
         public override int GetHashCode() => HashCode.Combine(R, G, B, A);
     }
@@ -149,16 +139,7 @@ namespace Xamarin.Forms
     {
         public Thickness(double left, double top, double right, double bottom)
         {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
         }
-
-        public double Left { get; }
-        public double Top { get; }
-        public double Right { get; }
-        public double Bottom { get; }
     }
 
     public struct LayoutOptions
@@ -169,8 +150,7 @@ namespace Xamarin.Forms
     public enum GridUnitType
     {
         Absolute,
-        Star,
-        Auto
+        Star
     }
 
     public struct GridLength
@@ -178,11 +158,9 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type)
         {
             Value = value;
-            GridUnitType = type;
         }
 
         public double Value { get; }
-        public GridUnitType GridUnitType { get; }
     }
 
     public class RowDefinition : BindableObject
@@ -197,13 +175,11 @@ namespace Xamarin.Forms
 
     public class ValueChangedEventArgs : EventArgs
     {
-        public ValueChangedEventArgs(double oldValue, double newValue)
+        public ValueChangedEventArgs(double newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
 
-        public double OldValue { get; }
         public double NewValue { get; }
     }
 
@@ -250,7 +226,6 @@ namespace Xamarin.Forms
     {
         double value;
 
-        public double Minimum { get; set; }
         public double Maximum { get; set; } = 1;
 
         public double Value
@@ -259,10 +234,10 @@ namespace Xamarin.Forms
             set
             {
                 double old = this.value;
-                this.value = Math.Clamp(value, Minimum, Math.Max(Minimum, Maximum));
+                this.value = Math.Clamp(value, 0, Math.Max(0, Maximum));
                 if (old != this.value)
                 {
-                    ValueChanged?.Invoke(this, new ValueChangedEventArgs(old, this.value));
+                    ValueChanged?.Invoke(this, new ValueChangedEventArgs(this.value));
                 }
             }
         }
@@ -288,7 +263,7 @@ namespace Xamarin.Forms
             }
         }
 
-        static readonly Dictionary<BindableObject, (int Row, int Column)> cells = new Dictionary<BindableObject, (int, int)>();
+        static readonly Dictionary<BindableObject, int> rows = new Dictionary<BindableObject, int>();
 
         public Grid()
         {
@@ -301,11 +276,13 @@ namespace Xamarin.Forms
 
         internal override IEnumerable<Element> LogicalChildren => Children;
 
-        public static int GetRow(BindableObject bindable) => cells.TryGetValue(bindable, out var cell) ? cell.Row : 0;
+        public static int GetRow(BindableObject bindable) => rows.TryGetValue(bindable, out int row) ? row : 0;
 
-        public static void SetRow(BindableObject bindable, int value) => cells[bindable] = (value, cells.TryGetValue(bindable, out var cell) ? cell.Column : 0);
+        public static void SetRow(BindableObject bindable, int value) => rows[bindable] = value;
 
-        public static void SetColumn(BindableObject bindable, int value) => cells[bindable] = (GetRow(bindable), value);
+        public static void SetColumn(BindableObject bindable, int value)
+        {
+        }
 
         public static void SetColumnSpan(BindableObject bindable, int value)
         {
@@ -319,12 +296,10 @@ namespace Xamarin.Forms
     public class HtmlWebViewSource : WebViewSource
     {
         public string Html { get; set; }
-        public string BaseUrl { get; set; }
     }
 
     public class WebView : View
     {
-        public WebViewSource Source { get; set; }
     }
 
     public class Page : VisualElement

@@ -78,14 +78,13 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // A child is hidden when its element is, or when it sits in a grid row of no height.
+        // A child is hidden when it sits in a grid row of no height.
         public override ViewStates Visibility
         {
             get
             {
-                var element = VisualElement;
-                bool hidden = element != null && (!element.IsVisible || (element.Parent is Grid grid && grid.RowDefinitions.Count > Grid.GetRow(element)
-                    && grid.RowDefinitions[Grid.GetRow(element)].Height.Value == 0));
+                bool hidden = VisualElement?.Parent is Grid grid && grid.RowDefinitions.Count > Grid.GetRow(VisualElement)
+                    && grid.RowDefinitions[Grid.GetRow(VisualElement)].Height.Value == 0;
                 return hidden ? ViewStates.Gone : base.Visibility;
             }
             set => base.Visibility = value;
