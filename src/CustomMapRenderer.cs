@@ -27,6 +27,10 @@ namespace com.jalletix.prog
         protected override void OnElementChanged(ElementChangedEventArgs<NavigationPage> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null)
+            {
+                return;
+            }
             e.NewElement.BarBackgroundColor = Xamarin.Forms.Color.FromHex("#333333");
             ImageByte = ((Fb2Page)e.NewElement.CurrentPage).ImageIcon;
             SetCustomView(((Fb2Page)e.NewElement.CurrentPage).FileFb2, e.NewElement.CurrentPage.Title, false);
@@ -44,7 +48,7 @@ namespace com.jalletix.prog
                     BitmapDrawable imageDrawable = new BitmapDrawable(Context.Resources, BitmapFactory.DecodeByteArray(ImageByte, 0, ImageByte.Length));
                     imageView.SetImageDrawable(imageDrawable);
                 }
-                if(view.MainBody.Title.ToString() != "")
+                if(view.MainBody.Title != null && view.MainBody.Title.ToString() != "")
                 {
                     if(view.MainBody.Title.TitleData.Count > 1)
                     {

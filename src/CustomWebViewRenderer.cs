@@ -53,7 +53,7 @@ namespace com.jalletix.prog
                 ISharedPreferencesEditor editor = prefs.Edit();
                 var availH = prefs.GetInt("AvailHeight", 0);
                
-                editor.PutInt($"{file.Trim()}_Hight", (Convert.ToInt32(sizeHight)) * (Convert.ToInt32(availH) / 640)).Commit();
+                editor.PutInt($"{file.Trim()}_Hight", Convert.ToInt32(sizeHight * availH / 640f)).Commit();
             }
             catch (System.Exception ex)
             {
@@ -99,7 +99,9 @@ namespace com.jalletix.prog
                                 Control.AddJavascriptInterface(new JsObject(Context), "Android");
                             }
                         //**********TOUCH**************
+                        Control.Touch -= Control_Touch;
                         Control.Touch += Control_Touch;
+                    Control.ScrollChange -= Scroll;
                     Control.ScrollChange += Scroll;
                     InitializeCommands((CustomWebView)e.NewElement);
                     Control.Visibility = ViewStates.Visible;
@@ -131,7 +133,7 @@ namespace com.jalletix.prog
         private void Control_Touch(object sender, Android.Views.View.TouchEventArgs e)
         {
             var customWebView = Element as CustomWebView;
-            var MaxRows = prefs.GetInt(string.Format("{0}_Hight", customWebView.FileName), 0);
+            var MaxRows = prefs.GetInt(string.Format("{0}_Hight", customWebView.FileName.Trim()), 0);
             var AvailHeight = prefs.GetInt("AvailHeight", 0);
             if (customWebView != null)
             {
@@ -198,8 +200,8 @@ namespace com.jalletix.prog
                     ISharedPreferencesEditor editor = prefs.Edit();
                     editor.PutInt($"{customWebView.FileName}_Now", Control.ScrollY).Commit();
                 }
-               base.Dispose(disposing);
             }
+            base.Dispose(disposing);
         }
 
         private void InitializeCommands(CustomWebView element)

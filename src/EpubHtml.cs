@@ -197,13 +197,15 @@ namespace com.jalletix.prog
 
 
             string key = "";
+            //элементы страницы по их месту в файле, чтобы вывести их в порядке чтения
+            SortedList<int, string> pageItems = new SortedList<int, string>();
             try
             {
 
                 if (hymlOne.TextContent.IndexOf("<img") != -1)
                 {
 
-                    Regex r = new Regex("src=(.*?).jpg", RegexOptions.IgnoreCase);
+                    Regex r = new Regex("src=[\"']([^\"']*?)\\.jpg", RegexOptions.IgnoreCase);
 
                     MatchCollection matches = r.Matches(hymlOne.TextContent);
 
@@ -211,20 +213,20 @@ namespace com.jalletix.prog
                     {
                         foreach (Match match in matches)
                         {
-                            key = match.Value.Substring(5, (match.Value.Length - 5));
+                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + hymlOne.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
 
                             var arrayFiltered = imageBit.Find(obj => obj.BinaryKey == key);
 
                             if (arrayFiltered != null)
                             {
-                                txtAll.AppendLine("\n" + arrayFiltered.BinaryString.Trim() + "\n");
+                                pageItems[match.Index] = "\n" + arrayFiltered.BinaryString.Trim() + "\n";
                                 countChar += arrayFiltered.BinaryString.Trim().Length;
                             }
 
                         }
 
                     }
-                    r = new Regex("src=(.*?).png", RegexOptions.IgnoreCase);
+                    r = new Regex("src=[\"']([^\"']*?)\\.png", RegexOptions.IgnoreCase);
 
                     matches = r.Matches(hymlOne.TextContent);
 
@@ -232,20 +234,20 @@ namespace com.jalletix.prog
                     {
                         foreach (Match match in matches)
                         {
-                            key = match.Value.Substring(5, (match.Value.Length - 5));
+                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + hymlOne.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
 
                             var arrayFiltered = imageBit.Find(obj => obj.BinaryKey == key);
 
                             if (arrayFiltered != null)
                             {
-                                txtAll.AppendLine("\n" + arrayFiltered.BinaryString.Trim() + "\n");
+                                pageItems[match.Index] = "\n" + arrayFiltered.BinaryString.Trim() + "\n";
                                 countChar += arrayFiltered.BinaryString.Trim().Length;
                             }
                         }
                     }
                 }
 
-                Regex rh1 = new Regex("<h1(.*?)>(.*?)</h1>", RegexOptions.IgnoreCase);
+                Regex rh1 = new Regex("<h1(.*?)>(.*?)</h1>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 MatchCollection matchesh1 = rh1.Matches(hymlOne.TextContent);
 
 
@@ -254,13 +256,13 @@ namespace com.jalletix.prog
                 {
                     foreach (Match match in matchesh1)
                     {
-                        txtAll.AppendLine(match.Value);
+                        pageItems[match.Index] = match.Value;
                         countChar += match.Value.Length;
                     }
                 }
 
 
-                Regex rh2 = new Regex("<h2(.*?)>(.*?)</h2>", RegexOptions.IgnoreCase);
+                Regex rh2 = new Regex("<h2(.*?)>(.*?)</h2>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 MatchCollection matchesh2 = rh2.Matches(hymlOne.TextContent);
 
 
@@ -270,25 +272,25 @@ namespace com.jalletix.prog
                     foreach (Match match in matchesh2)
                     {
 
-                        txtAll.AppendLine(match.Value);
+                        pageItems[match.Index] = match.Value;
                         countChar += match.Value.Length;
                     }
                 }
 
 
-                Regex rh3 = new Regex("<h3(.*?)>(.*?)</h3>", RegexOptions.IgnoreCase);
+                Regex rh3 = new Regex("<h3(.*?)>(.*?)</h3>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 MatchCollection matchesh3 = rh3.Matches(hymlOne.TextContent);
                 if (matchesh3.Count > 0)
                 {
                     foreach (Match match in matchesh3)
                     {
 
-                        txtAll.AppendLine(match.Value);
+                        pageItems[match.Index] = match.Value;
                         countChar += match.Value.Length;
                     }
                 }
 
-                Regex rh4 = new Regex("<p(.*?)>(.*?)</p>", RegexOptions.IgnoreCase);
+                Regex rh4 = new Regex("<p(.*?)>(.*?)</p>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 MatchCollection matchesh4 = rh4.Matches(hymlOne.TextContent);
 
                 if (matchesh4.Count > 0)
@@ -296,11 +298,15 @@ namespace com.jalletix.prog
                     foreach (Match match in matchesh4)
                     {
 
-                        txtAll.AppendLine(match.Value);
+                        pageItems[match.Index] = match.Value;
                         countChar += match.Value.Length;
                     }
                 }
 
+                foreach (string item in pageItems.Values)
+                {
+                    txtAll.AppendLine(item);
+                }
             }
             catch (Exception e)
             {

@@ -269,6 +269,11 @@ namespace com.jalletix.prog
                         {
 
                             SectionItem newSectionItems = new SectionItem();
+                            if (j == 0)
+                            {
+                                newSectionItems.ID = ((SectionItem)section).ID;
+                                newSectionItems.Epigraphs = ((SectionItem)section).Epigraphs;
+                            }
 
                             for (int l = j * 120; l < j * 120 + 120; l++)
                             {
@@ -512,7 +517,7 @@ namespace com.jalletix.prog
                                 sizeFont * 0.8, HtmlText(((SimpleText)itemParagraph.ParagraphData[j]).Text.Trim())));
                             break;
                         case "FB2Library.Elements.CiteItem":
-                            txtAll.AppendLine(@"<p align=""centre""><i>" + HtmlText(((SimpleText)itemParagraph.ParagraphData[j]).Text.Trim()) + "</i>");
+                            txtAll.AppendLine(@"<p align=""center""><i>" + HtmlText(((SimpleText)itemParagraph.ParagraphData[j]).Text.Trim()) + "</i>");
                             break;
                         case "FB2Library.Elements.Poem.StanzaItem":
                             txtAll.AppendLine(@"<p align=""center""><i>" + HtmlText(((SimpleText)itemParagraph.ParagraphData[j]).Text.Trim()) + "</i>");

@@ -41,7 +41,7 @@ namespace com.jalletix.prog
         public Fb2Page(string _fileName, string _path, int _height, int _width)
         {
             InitializeComponent();           
-            context = Android.App.Application.Context;
+            context = Forms.Context;
             prefs = PreferenceManager.GetDefaultSharedPreferences(context);
             fileName = _fileName;
             path = _path;
@@ -93,6 +93,7 @@ namespace com.jalletix.prog
 
                 }
                 FileFb2 = await ReadFB2FileStreamAsync(stream);
+                stream.Dispose();
 
 
                 Fb2Html fb2HtmlMemory = new Fb2Html(context, FileFb2, StylePage.FromPreferences(context, prefs)) {FileName=fileName, SizePref = Convert.ToInt32(prefs.GetString("pref_text_size", "8")) };
@@ -221,8 +222,8 @@ namespace com.jalletix.prog
 
                 linear.SetGravity(GravityFlags.Center);
                 alert.SetCancelable(true);
-                dialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
                 dialog = alert.Create();
+                dialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
                 dialog.Show();
                 dialog.SetContentView(linear);
 
@@ -320,9 +321,9 @@ namespace com.jalletix.prog
         {
             try
             {
-                var input =context.Assets.Open(path == "file:///android_asset/Content/" ? "Content/" + fileName : fileName);
+                using var input =context.Assets.Open(path == "file:///android_asset/Content/" ? "Content/" + fileName : fileName);
 
-                string str = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads) + "/" + Path.GetFileName(fileName);
+                string str = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads) + "/" + System.IO.Path.GetFileName(fileName);
 
                 if (input != null)
                 {

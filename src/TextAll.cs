@@ -101,9 +101,9 @@ namespace com.jalletix.prog
         private void SetText()
         {
 
-            Linkify.AddLinks(Control, Android.Text.Util.MatchOptions.All);
-
             Control.SetText(Element.Text, TextView.BufferType.Spannable);
+
+            Linkify.AddLinks(Control, Android.Text.Util.MatchOptions.All);
            
         }
 

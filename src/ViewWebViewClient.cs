@@ -33,7 +33,7 @@ namespace com.jalletix.prog
         [System.Obsolete("OldMethod")]
         public override bool ShouldOverrideUrlLoading(AWebView view, string url)
         {
-            view.LoadDataWithBaseURL(Path, url, "text/html", "UTF-8", null);
+            view.LoadUrl(url);
             return true;
         }
         public override void OnPageCommitVisible(AWebView view, string url)

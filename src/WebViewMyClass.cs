@@ -137,10 +137,10 @@ namespace com.jalletix.prog
                 switch (Position)
                 {
                     case 0:
-                        webView.ScrollY = (int)(prefs.GetInt($"{file.Trim()}_Now", 0));
+                        ((Android.App.Activity)mContext).RunOnUiThread(() => webView.ScrollY = prefs.GetInt($"{file.Trim()}_Now", 0));
                         break;
                     case 1:
-                        webView.ScrollY = 0;
+                        ((Android.App.Activity)mContext).RunOnUiThread(() => webView.ScrollY = 0);
                         break;
                 }
             }
@@ -158,13 +158,16 @@ namespace com.jalletix.prog
             try
             {
                 var builder = new Android.App.AlertDialog.Builder(mContext);
-                builder.SetItems(new Java.Lang.ICharSequence[] { new Android.Text.SpannableString(((PageFb)mContext).HtmlSource.LinkBook.Find(x => x.KeyString == keyLink).LinkText ?? "") },
+                builder.SetItems(new Java.Lang.ICharSequence[] { new Android.Text.SpannableString(((PageFb)mContext).HtmlSource.LinkBook.Find(x => x.KeyString == keyLink)?.LinkText ?? "") },
                     (sender, e) =>
                     {
                     });
                 builder.SetCancelable(true);
-                Android.App.Dialog dialog = builder.Create();
-                dialog.Show();
+                ((Android.App.Activity)mContext).RunOnUiThread(() =>
+                {
+                    Android.App.Dialog dialog = builder.Create();
+                    dialog.Show();
+                });
             }
             catch (Exception ex)
             {

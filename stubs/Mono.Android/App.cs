@@ -467,6 +467,18 @@ namespace Android.App
         {
         }
 
+        public void RunOnUiThread(Action action)
+        {
+            if (Phone.OnUiThread)
+            {
+                action();
+            }
+            else
+            {
+                Phone.Post(action);
+            }
+        }
+
         protected virtual void OnStart()
         {
         }
@@ -604,6 +616,11 @@ namespace Android.App
 
         public void Show()
         {
+            Phone.CheckUiThread("Can't create handler inside thread that has not called Looper.prepare()");
+            if (!(Context is Activity))
+            {
+                throw new Java.Lang.Exception("Unable to add window -- token null is not valid; is your activity running?");
+            }
             Phone.Dialogs.Remove(this);
             Phone.Dialogs.Add(this);
             Phone.Log("Dialog shown: " + Title);

@@ -53,10 +53,24 @@ namespace Java.Lang
 
     public class Throwable : System.Exception
     {
+        public Throwable()
+        {
+        }
+
+        public Throwable(string message) : base(message)
+        {
+        }
     }
 
     public class Exception : Throwable
     {
+        public Exception()
+        {
+        }
+
+        public Exception(string message) : base(message)
+        {
+        }
     }
 
     public class Thread : Object, IRunnable

@@ -160,6 +160,19 @@ namespace Android.Runtime
 
         public static void Wait(long milliseconds) => clockOffset += milliseconds;
 
+        public static void Post(Action action) => looper.Post(_ => action(), null);
+
+        public static bool OnUiThread => SynchronizationContext.Current == looper;
+
+        // Views and windows may be touched only on the UI thread, as on Android.
+        public static void CheckUiThread(string message)
+        {
+            if (!OnUiThread)
+            {
+                throw new Java.Lang.Exception(message);
+            }
+        }
+
         public static void StartActivity(Intent intent)
         {
             if (intent.Component == null)

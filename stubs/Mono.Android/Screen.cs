@@ -261,7 +261,10 @@ namespace Android.Runtime
                 if (method != null)
                 {
                     var parameters = method.GetParameters();
-                    method.Invoke(target, parameters.Select((p, i) => Convert.ChangeType(args[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
+                    // Android calls the page's script interface on a thread of its own, the JavaBridge thread.
+                    var bridge = new System.Threading.Thread(() => Safe(() => method.Invoke(target, parameters.Select((p, i) => Convert.ChangeType(args[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray())));
+                    bridge.Start();
+                    bridge.Join();
                     return;
                 }
             }

@@ -347,6 +347,7 @@ namespace Android.Views
             get => scrollY;
             set
             {
+                Phone.CheckUiThread("Only the original thread that created a view hierarchy can touch its views.");
                 int old = scrollY;
                 scrollY = value;
                 if (old != value)

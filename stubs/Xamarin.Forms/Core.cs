@@ -367,8 +367,14 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
+        [Obsolete]
+        public static Context Context { get; private set; }
+
         public static void Init(Context activity, Bundle bundle)
         {
+#pragma warning disable CS0612
+            Context = activity;
+#pragma warning restore CS0612
         }
     }
 }

@@ -46,16 +46,17 @@ namespace JalleTix.Tests
             Device.Boot();
             string paragraphs = string.Concat(Enumerable.Range(1, 130).Select(i => $"<p>Line {i}</p>"));
             string book = "<FictionBook xmlns=\"http://www.gribuser.ru/xml/fictionbook/2.0\"><description><title-info><book-title>Long</book-title></title-info></description>"
-                + $"<body><title><p>Long</p></title><section><title><p>Waves</p></title>{paragraphs}</section><section><title><p>Short</p></title><p>End</p></section></body></FictionBook>";
+                + $"<body><title><p>Long</p></title><section><title><p>Waves</p></title><epigraph><p>Salt wind</p></epigraph>{paragraphs}</section><section><title><p>Short</p></title><p>End</p></section></body></FictionBook>";
             var html = Fb2(new MemoryStream(Encoding.UTF8.GetBytes(book)));
 
             Assert.Equal(new[] { "Waves 1", "Waves 2", "Short" }, html.ContentBook.Select(c => c.Name));
+            Assert.Contains("Salt wind", html.ContentText[1].HtmlString);
             Assert.Contains("Line 120", html.ContentText[1].HtmlString);
             Assert.DoesNotContain("Line 121", html.ContentText[1].HtmlString);
             Assert.Contains("Line 130", html.ContentText[2].HtmlString);
         }
 
-        // An EPUB made here: two chapters, the first with a sub-chapter, and an image in the first page.
+        // An EPUB made here: two chapters, the first with a sub-chapter, and a png and a jpg image in the first page.
         public static string Epub(string folder, bool withImage)
         {
             string path = Path.Combine(folder, withImage ? "harbour.epub" : "plain.epub");
@@ -72,19 +73,24 @@ namespace JalleTix.Tests
                 Add("mimetype", "application/epub+zip");
                 Add("META-INF/container.xml", "<container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>");
                 Add("OEBPS/content.opf", "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\" unique-identifier=\"id\"><metadata xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>Harbour Notes</dc:title><dc:identifier id=\"id\">h1</dc:identifier><dc:language>en</dc:language></metadata>"
-                    + "<manifest><item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/><item id=\"c1\" href=\"ch1.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c2\" href=\"ch2.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c3\" href=\"ch3.xhtml\" media-type=\"application/xhtml+xml\"/>"
-                    + (withImage ? "<item id=\"img\" href=\"pic.png\" media-type=\"image/png\"/>" : "") + "</manifest><spine toc=\"ncx\"><itemref idref=\"c1\"/><itemref idref=\"c2\"/><itemref idref=\"c3\"/></spine></package>");
+                    + "<manifest><item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/><item id=\"c1\" href=\"Text/ch1.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c2\" href=\"Text/ch2.xhtml\" media-type=\"application/xhtml+xml\"/><item id=\"c3\" href=\"Text/ch3.xhtml\" media-type=\"application/xhtml+xml\"/>"
+                    + (withImage ? "<item id=\"img\" href=\"Images/pic.png\" media-type=\"image/png\"/><item id=\"jpg\" href=\"Images/gull.jpg\" media-type=\"image/jpeg\"/>" : "") + "</manifest><spine toc=\"ncx\"><itemref idref=\"c1\"/><itemref idref=\"c2\"/><itemref idref=\"c3\"/></spine></package>");
                 Add("OEBPS/toc.ncx", "<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\" version=\"2005-1\"><head/><docTitle><text>Harbour Notes</text></docTitle><navMap>"
-                    + "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>Morning Tide</text></navLabel><content src=\"ch1.xhtml\"/><navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>Nets</text></navLabel><content src=\"ch2.xhtml\"/></navPoint></navPoint>"
-                    + "<navPoint id=\"n3\" playOrder=\"3\"><navLabel><text>Evening Lights</text></navLabel><content src=\"ch3.xhtml\"/></navPoint></navMap></ncx>");
-                Add("OEBPS/ch1.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Morning Tide</h1><p>The boats went out before dawn.</p>" + (withImage ? "<img src=\"pic.png\"/>" : "") + "</body></html>");
-                Add("OEBPS/ch2.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h2>Nets</h2><p>Nets dried on the wall.</p></body></html>");
-                Add("OEBPS/ch3.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Evening Lights</h1><p>The lamps came on along the quay.</p></body></html>");
+                    + "<navPoint id=\"n1\" playOrder=\"1\"><navLabel><text>Morning Tide</text></navLabel><content src=\"Text/ch1.xhtml\"/><navPoint id=\"n2\" playOrder=\"2\"><navLabel><text>Nets</text></navLabel><content src=\"Text/ch2.xhtml\"/></navPoint></navPoint>"
+                    + "<navPoint id=\"n3\" playOrder=\"3\"><navLabel><text>Evening Lights</text></navLabel><content src=\"Text/ch3.xhtml\"/></navPoint></navMap></ncx>");
+                Add("OEBPS/Text/ch1.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Morning Tide</h1>" + (withImage ? "<img src=\"../Images/pic.png\"/>" : "")
+                    + "<p>The boats went out before dawn.</p><p class=\"gulls\">Gulls followed\nthe boats.</p>" + (withImage ? "<img src=\"../Images/gull.jpg\"/>" : "") + "</body></html>");
+                Add("OEBPS/Text/ch2.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h2>Nets</h2><p>Nets dried on the wall.</p></body></html>");
+                Add("OEBPS/Text/ch3.xhtml", "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Evening Lights</h1><p>The lamps came on along the quay.</p></body></html>");
                 if (withImage)
                 {
-                    using (var png = zip.CreateEntry("OEBPS/pic.png").Open())
+                    using (var png = zip.CreateEntry("OEBPS/Images/pic.png").Open())
                     {
                         png.Write(System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+                    }
+                    using (var jpg = zip.CreateEntry("OEBPS/Images/gull.jpg").Open())
+                    {
+                        jpg.Write(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
                     }
                 }
             }
@@ -102,8 +108,12 @@ namespace JalleTix.Tests
             Assert.Equal(new[] { "Morning Tide", "Nets", "Evening Lights" }, html.ContentBook.Select(c => c.Name));
             Assert.Contains("The boats went out before dawn.", html.ContentText[0].HtmlString);
             Assert.Contains("Nets dried on the wall.", html.ContentText[1].HtmlString);
-            Assert.Contains("data:image/png;base64,iVBORw0KGgo", html.ContentText[0].HtmlString);
             Assert.Equal(70, html.ImageByte.Length);
+            // the page keeps the file's reading order, with both images and the paragraph written over two lines
+            string page = html.ContentText[0].HtmlString;
+            var at = new[] { "<h1>Morning Tide", "data:image/png;base64,iVBORw0KGgo", "before dawn.", "Gulls followed\nthe boats.", "base64,/9j/2Q==" }.Select(x => page.IndexOf(x)).ToArray();
+            Assert.DoesNotContain(-1, at);
+            Assert.Equal(at.OrderBy(i => i), at);
         }
 
         [Fact]

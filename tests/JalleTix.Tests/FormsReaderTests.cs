@@ -27,8 +27,10 @@ namespace JalleTix.Tests
             Assert.Contains("<web: html of", screen);
             Assert.Contains("The Lantern on Gull Rock", File.ReadAllText(Path.Combine(Phone.DataDir, "webview.html")));
 
+            Phone.Prefs.Edit().PutInt("AvailHeight", 960).Commit();
             screen = Device.Do("js RowsStr 3000 Tales/lantern.fb2 3000 3 1280", "touch 360 640");
             Assert.Contains("== The Lantern on Gull Rock / A tale in three chapters ==", screen);
+            Assert.Equal(4500, Phone.Prefs.GetInt("Tales/lantern.fb2_Hight", 0));
 
             screen = Device.Do("back", "tap Lantern");
             Assert.IsType<StartApp>(Phone.Top);
@@ -60,6 +62,32 @@ namespace JalleTix.Tests
             OpenFromCatalogue();
             Assert.Contains("found \"fog\" 3x", Device.Do("menu Search", "type fog", "tap OK"));
             Assert.Contains("found \"key3key\" 1x", Device.Do("menu Contents", "tap Home"));
+            Assert.Contains("<image bitmap 81 bytes>", Device.Do("menu Cover"));
+        }
+
+        static string OpenInStartApp(string fileName)
+        {
+            Phone.Run(() =>
+            {
+                var intent = new Intent(Phone.Top, typeof(StartApp));
+                intent.PutExtra("fileName", fileName);
+                intent.PutExtra("filePath", Device.Storage + "/");
+                Phone.Top.StartActivity(intent);
+            });
+            return Device.Do();
+        }
+
+        [Fact]
+        public void BookWithoutBodyTitleShowsItsFileNameAsTitle()
+        {
+            Device.Boot();
+            File.WriteAllText(Path.Combine(Device.Storage, "pier.fb2"), "<FictionBook xmlns=\"http://www.gribuser.ru/xml/fictionbook/2.0\"><description><title-info><book-title>Pier</book-title></title-info></description>"
+                + "<body><section><title><p>Quay</p></title><p>Mind the gap.</p></section></body></FictionBook>");
+            Phone.Launch();
+
+            Assert.Contains("<web: html of", OpenInStartApp("pier.fb2"));
+            Assert.Contains("Mind the gap.", File.ReadAllText(Path.Combine(Phone.DataDir, "webview.html")));
+            Assert.Contains("==  pier ==", Device.Do("js RowsStr 400 pier.fb2 400 1 1280", "touch 360 640"));
         }
 
         [Fact]
@@ -67,16 +95,9 @@ namespace JalleTix.Tests
         {
             Device.Boot();
             Phone.Launch();
-            Phone.Run(() =>
-            {
-                var intent = new Intent(Phone.Top, typeof(StartApp));
-                intent.PutExtra("fileName", "paper.pdf");
-                intent.PutExtra("filePath", Device.Storage + "/");
-                Phone.Top.StartActivity(intent);
-            });
 
             string url = "file:///android_asset/pdfjs/web/viewer.html?file=" + WebUtility.UrlEncode(Device.Storage + "/") + "paper.pdf";
-            Assert.Contains("<web: " + url, Device.Do());
+            Assert.Contains("<web: " + url, OpenInStartApp("paper.pdf"));
             Assert.True(File.Exists(Path.Combine(Phone.BaseDir, "Assets", "pdfjs", "web", "viewer.html")));
         }
     }

@@ -50,6 +50,8 @@ namespace JalleTix.Tests
             Open("harbour.epub", Device.Storage + "/", ".epub");
             Assert.Contains("The lamps came on along the quay.", NativePage.Data);
             Assert.Equal(2, Phone.Prefs.GetInt("harbour.epub_Chapter", 0));
+            Phone.Prefs.Edit().PutInt("harbour.epub_Now", 640).Commit();
+            Assert.Contains("scrollY=640", Device.Do("js RowsStr 400 harbour.epub 400 2 1280"));
         }
 
         [Fact]
