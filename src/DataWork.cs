@@ -144,7 +144,7 @@ namespace com.jalletix.prog
         {
             try
             {
-                DataWork dateWork = new DataWork();
+                DataWork dateWork = this;
                 Fb2Html Fb2Help = new Fb2Html();
                 object FB2File;
                 string[] colorArray = context.Resources.GetStringArray(Resource.Array.Colour_Background_Page);
@@ -167,7 +167,10 @@ namespace com.jalletix.prog
                         switch (userList.Book[0].NameType)
                         {
                             case ".fb2":
-                                FB2File = await ReadFB2FileStreamAsync(file.Open());
+                                using (Stream entryStream = file.Open())
+                                {
+                                    FB2File = await ReadFB2FileStreamAsync(entryStream);
+                                }
                                 //размер чтения
                                 Fb2Help = new Fb2Html(context, (FB2Library.FB2File)FB2File, stylePage)
                                 {

@@ -190,10 +190,12 @@ namespace com.jalletix.prog
 
             string newType = "";
 
-            if (groups[groupPosition].ArrayNode[childPosition].IsFile == 0)
+            var arrayChild = groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
+
+            if (arrayChild[childPosition].IsFile == 0)
             {
 
-                IList<ObjectWorkNode> childresult = new List<ObjectWorkNode> { groups[groupPosition].ArrayNode[childPosition] };
+                IList<ObjectWorkNode> childresult = new List<ObjectWorkNode> { arrayChild[childPosition] };
                 CustExpListViewServer SecondLevelexplv = new CustExpListViewServer(context);
                 SecondLevelexplv.SetAdapter(new ExpListAdapterServer(context, childresult, expandable, gridLayout, false));
 

@@ -36,8 +36,8 @@ namespace com.jalletix.prog
                         intent = new Intent(context, typeof(PageFb));
                         break;
                     default:
-                        intent = new Intent();
-                        break;
+                        Android.Widget.Toast.MakeText(context, context.GetString(Resource.String.errorOpen) + " " + fileName, Android.Widget.ToastLength.Short).Show();
+                        return;
                 }
 
                 intent.SetFlags(ActivityFlags.ClearTask);

@@ -32,7 +32,7 @@ namespace com.jalletix.prog
             try
             {
                 int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
-                XmlReader route = Res.GetXml(myResource);
+                using XmlReader route = Res.GetXml(myResource);
                 var xmlDoc = new XmlDocument();
                 xmlDoc.Load(route);
                 var theme = xmlDoc.SelectSingleNode("//data").SelectNodes("theme")[OrderId];
@@ -55,7 +55,7 @@ namespace com.jalletix.prog
             try
             {
                 int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
-                XmlReader route = Res.GetXml(myResource);
+                using XmlReader route = Res.GetXml(myResource);
                 var xmlDoc = new XmlDocument();
                 xmlDoc.Load(route);
                 var nodes = xmlDoc.SelectNodes("//data")[OrderId].SelectNodes("item");
@@ -65,7 +65,8 @@ namespace com.jalletix.prog
                     name.InnerText = "Android 2";
                 }
                 XmlWriter writer = XmlWriter.Create(System.Console.Out);
-                writer.WriteNode(route, false);
+                xmlDoc.WriteTo(writer);
+                writer.Flush();
                 
             }
             catch (XmlException e)

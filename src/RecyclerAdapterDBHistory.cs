@@ -129,6 +129,11 @@ namespace com.jalletix.prog
                 imageView1 = itemView.FindViewById<ImageView>(Resource.Id.imageViewHor);
 
                 popup1 = new PopupMenu(itemView.Context, imageView1);
+
+                imageView1.Click += (sender, e) =>
+                {
+                    OnClickItem(new ClicktArgsItem { Threshold = (int)((View)sender).Tag, EventArgsItem = e });
+                };
             }
 
             popup1.Inflate(Resource.Menu.OpenedBook);
@@ -157,16 +162,19 @@ namespace com.jalletix.prog
         {
             MyViewHolder holderCat = holder as MyViewHolder;
 
+            holderCat.popupMenu.Menu.FindItem(Resource.Id.itemChapter).SetVisible(true);
+            holderCat.popupMenu.Menu.FindItem(Resource.Id.itemDev).SetVisible(true);
+
             if (ListItems[position].TypeName == ".pdf" || prefs.GetString("AccUser", "") == "")
             {
-                holderCat.popupMenu.Menu.RemoveItem(Resource.Id.itemChapter);
-                holderCat.popupMenu.Menu.RemoveItem(Resource.Id.itemDev);
+                holderCat.popupMenu.Menu.FindItem(Resource.Id.itemChapter).SetVisible(false);
+                holderCat.popupMenu.Menu.FindItem(Resource.Id.itemDev).SetVisible(false);
             }
             else if (ListItems[position].DirName == "Https" && prefs.GetString("AccUser", "") != "")
             {
                 if (ListItems[position].TypeName == ".fb2" || ListItems[position].TypeName == ".epub" || ListItems[position].TypeName == ".txt")
                 {
-                    holderCat.popupMenu.Menu.RemoveItem(Resource.Id.itemDev);
+                    holderCat.popupMenu.Menu.FindItem(Resource.Id.itemDev).SetVisible(false);
                 }
             }
 
@@ -174,7 +182,7 @@ namespace com.jalletix.prog
             {
                 if (ListItems[position].TypeName == ".fb2" || ListItems[position].TypeName == ".epub" || ListItems[position].TypeName == ".txt")
                 {
-                    holderCat.popupMenu.Menu.RemoveItem(Resource.Id.itemChapter);
+                    holderCat.popupMenu.Menu.FindItem(Resource.Id.itemChapter).SetVisible(false);
                 }
             }
 
@@ -199,11 +207,7 @@ namespace com.jalletix.prog
             else
             {
                 holderCat.imageView.SetScaleType(ImageView.ScaleType.FitCenter);
-
-                holderCat.imageView.Click += (sender, e) =>
-                {
-                    OnClickItem(new ClicktArgsItem { Threshold = (int)((View)sender).Tag, EventArgsItem = e });
-                };
+                holderCat.txtTitle.Visibility = ViewStates.Visible;
             }
 
             if (ListItems[position].ImageBook != null)

@@ -36,7 +36,7 @@ namespace com.jalletix.prog
         protected override void OnPause()
         {
             base.OnPause();
-            PreferenceManager.GetDefaultSharedPreferences(this).RegisterOnSharedPreferenceChangeListener(this);
+            PreferenceManager.GetDefaultSharedPreferences(this).UnregisterOnSharedPreferenceChangeListener(this);
         }
 
         [System.Obsolete]

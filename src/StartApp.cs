@@ -102,8 +102,6 @@ namespace com.jalletix.prog
             }
             catch
             {
-                return;
-
             }
             base.OnDestroy();
             Finish();

@@ -78,7 +78,7 @@ namespace com.jalletix.prog
             }
     
 
-            listDir = Android.OS.Environment.ExternalStorageDirectory.ListFiles().ToList();
+            listDir = (Android.OS.Environment.ExternalStorageDirectory.ListFiles() ?? new Java.IO.File[0]).ToList();
 
             files = Android.OS.Environment.RootDirectory.ParentFile;
 
@@ -175,13 +175,13 @@ namespace com.jalletix.prog
                 if (!(files.Path == Android.OS.Environment.ExternalStorageDirectory.Path))
                 {
 
-                    if (files.Parent == listDir[0].Parent)
+                    if (files.Parent == Android.OS.Environment.ExternalStorageDirectory.Path)
                     {
                         ChangesExpandable(new Java.IO.File(files.Parent));
 
                     }
 
-                    else if (files.Path != listDir[0].Parent)
+                    else if (files.Path != Android.OS.Environment.ExternalStorageDirectory.Path)
                     {
                         expandable.CollapseGroup(0);
                     }
@@ -331,14 +331,21 @@ namespace com.jalletix.prog
                                     deleteDialog.SetMessage(Path.Combine(fileOpen.Parent, fileOpen.Name));
                                     deleteDialog.SetPositiveButton(this.GetString(Resource.String.buttonOk), (senderAlert, args) => {
 
-                                        if (isFileBool)
+                                        try
                                         {
-                                            File.Delete(Path.Combine(fileOpen.Parent, fileOpen.Name));
-                                        }
-                                        else
-                                        {
-                                            System.IO.Directory.Delete(Path.Combine(fileOpen.Parent, fileOpen.Name),true);
+                                            if (isFileBool)
+                                            {
+                                                File.Delete(Path.Combine(fileOpen.Parent, fileOpen.Name));
+                                            }
+                                            else
+                                            {
+                                                System.IO.Directory.Delete(Path.Combine(fileOpen.Parent, fileOpen.Name),true);
 
+                                            }
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            Toast.MakeText(this, this.GetString(Resource.String.errorName) + ex.Message, ToastLength.Short).Show();
                                         }
 
                                         ChangesExpandable(files);
@@ -434,7 +441,7 @@ namespace com.jalletix.prog
 
                 if (ext == ".docx" || ext == ".doc" || ext == ".xlsx" || ext == ".xls" || ext == ".txt")
                 {
-                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), "text/plain");
+                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(ext.Substring(1)));
                 }
 
                 StartActivityForResult(intent, READ_REQUEST_CODE);
@@ -454,7 +461,7 @@ namespace com.jalletix.prog
             try
             {
 
-                if (!(files.Path == listDir[0].Parent))
+                if (!(files.Path == Android.OS.Environment.ExternalStorageDirectory.Path))
                 {
 
 
@@ -714,6 +721,12 @@ namespace com.jalletix.prog
                 }
                 else
                 {
+                    if ((Path.Combine(files.Path, operFile.NameFile) + "/").StartsWith(operFile.NameAll + "/", StringComparison.Ordinal))
+                    {
+                        Toast.MakeText(this, this.GetString(Resource.String.errorName) + " " + operFile.NameAll, ToastLength.Short).Show();
+                        return;
+                    }
+
                     switch (operFile.Operat)
                     {
                         case 1:
@@ -832,7 +845,7 @@ namespace com.jalletix.prog
                     {
 
 
-                        IEnumerable<Java.IO.File> listCatalog = dirstorage.ListFiles();
+                        IEnumerable<Java.IO.File> listCatalog = dirstorage.ListFiles() ?? new Java.IO.File[0];
 
                         foreach (var ffix in listCatalog)
                         {

@@ -30,6 +30,7 @@ namespace AndroidX.AppCompat.View.Menu
         public int ItemId { get; }
         public string Title { get; private set; }
         public Drawable Icon => null;
+        public bool IsVisible { get; private set; } = true;
 
         public IMenuItem SetTitle(Java.Lang.ICharSequence title)
         {
@@ -43,6 +44,12 @@ namespace AndroidX.AppCompat.View.Menu
             return this;
         }
 
+        public IMenuItem SetVisible(bool visible)
+        {
+            IsVisible = visible;
+            return this;
+        }
+
         // What a tap on the item does: its own listener first, else the activity's OnOptionsItemSelected.
         public bool Invoke() => listener?.OnMenuItemClick(this) ?? false;
     }
@@ -51,7 +58,7 @@ namespace AndroidX.AppCompat.View.Menu
     {
         readonly List<MenuItemImpl> items = new List<MenuItemImpl>();
 
-        public IList<MenuItemImpl> VisibleItems => items.ToList();
+        public IList<MenuItemImpl> VisibleItems => items.Where(i => i.IsVisible).ToList();
 
         public IMenuItem Add(string title) => Add(0, title);
 
@@ -62,7 +69,7 @@ namespace AndroidX.AppCompat.View.Menu
             return item;
         }
 
-        public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
+        public IMenuItem FindItem(int id) => items.FirstOrDefault(i => i.ItemId == id);
     }
 }
 

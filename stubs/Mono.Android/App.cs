@@ -267,6 +267,7 @@ namespace Android.Content
         string GetString(string key, string defValue);
         ISharedPreferencesEditor Edit();
         void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
+        void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
     }
 
     // The one preference store of the app, kept in a file of its data folder.
@@ -304,6 +305,8 @@ namespace Android.Content
                 listeners.Add(listener);
             }
         }
+
+        public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener) => listeners.Remove(listener);
 
         class Editor : ISharedPreferencesEditor
         {

@@ -494,12 +494,13 @@ namespace Android.Views
         Drawable Icon { get; }
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
         IMenuItem SetOnMenuItemClickListener(IMenuItemOnMenuItemClickListener listener);
+        IMenuItem SetVisible(bool visible);
     }
 
     public interface IMenu
     {
         IMenuItem Add(string title);
-        void RemoveItem(int id);
+        IMenuItem FindItem(int id);
     }
 
     public class MenuInflater : Java.Lang.Object

@@ -16,6 +16,23 @@ namespace Android.Webkit
     {
     }
 
+    // The types of the documents the file browser hands to other apps.
+    public class MimeTypeMap : Java.Lang.Object
+    {
+        static readonly Dictionary<string, string> types = new Dictionary<string, string>
+        {
+            ["txt"] = "text/plain",
+            ["doc"] = "application/msword",
+            ["docx"] = "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+            ["xls"] = "application/vnd.ms-excel",
+            ["xlsx"] = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
+        };
+
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+
+        public string GetMimeTypeFromExtension(string extension) => types.TryGetValue(extension, out var type) ? type : null;
+    }
+
     public enum CacheModes
     {
         NoCache = 2

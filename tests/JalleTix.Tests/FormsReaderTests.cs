@@ -91,6 +91,19 @@ namespace JalleTix.Tests
         }
 
         [Fact]
+        public void CatalogueXmlIsWrittenOut()
+        {
+            Device.Boot();
+            var output = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(output);
+            new ReadXml { FileXml = "catalogue", OrderId = 0, Res = Phone.Application.Resources, PackageName = Phone.PackageName }.ReaderXml();
+            System.Console.SetOut(console);
+
+            Assert.Contains("<nameBook>The Lantern on Gull Rock</nameBook>", output.ToString());
+        }
+
+        [Fact]
         public void PdfOpensInThePdfJsViewer()
         {
             Device.Boot();

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Android.Runtime;
+using Android.Widget;
 using com.jalletix.prog;
 using Xunit;
 
@@ -66,6 +68,22 @@ namespace JalleTix.Tests
             Device.Do("back", "tap lantern");
             Assert.IsType<PageFb>(Phone.Top);
             Assert.Contains("Chapter One", ((PageFb)Phone.Top).HtmlSource.ContentBook[0].Name);
+        }
+
+        [Fact]
+        public void ChildRowsFollowTheSortedOrderWhateverTheServerSends()
+        {
+            var list = new List<TreeViewBookServer>
+            {
+                new TreeViewBookServer { ID = 1, ParentID = -1, NameContent = "Shelf" },
+                new TreeViewBookServer { ID = 2, ParentID = 1, NameContent = "a.fb2", IsFile = 1 },
+                new TreeViewBookServer { ID = 3, ParentID = 1, NameContent = "Sub" },
+            };
+            var node = new ObjectWorkNode(1, -1, "Shelf", 0, 0, null, null, list, 0, 1);
+            var adapter = new ExpListAdapterServer(Phone.Top, new List<ObjectWorkNode> { node }, new ExpandableListView(Phone.Top), new LinearLayout(Phone.Top), true);
+
+            Assert.IsType<CustExpListViewServer>(adapter.GetChildView(0, 0, false, null, null));
+            Assert.Equal("a.fb2", adapter.GetChildView(0, 1, true, null, null).FindViewById<TextView>(Resource.Id.txt).Text);
         }
 
         [Fact]

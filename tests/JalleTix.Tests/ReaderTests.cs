@@ -64,6 +64,9 @@ namespace JalleTix.Tests
 
             Assert.Contains("Cannot open the book", Phone.Toasts);
             Assert.Equal(0, Phone.Top.FindViewById<RelativeLayout>(Resource.Id.RelLayout).ChildCount);
+
+            Open("notes", "Https", ".txt");
+            Assert.Contains("Cannot open: notes", Phone.Toasts);
         }
     }
 }

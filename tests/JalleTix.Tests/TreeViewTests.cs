@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Android.Runtime;
 using Xunit;
 
@@ -58,6 +59,31 @@ namespace JalleTix.Tests
 
             Assert.False(Directory.Exists(Path.Combine(Books, "Inner")));
             Assert.DoesNotContain("Inner", screen);
+        }
+
+        [Fact]
+        public void FolderIsNotPastedIntoItselfAndAFailedDeleteShowsTheError()
+        {
+            Start();
+            Device.Do("tap Books", "hold Inner", "tap Move", "hold Books", "tap Paste", "tap OK");
+            Device.Do("tap Inner", "hold Inner", "tap Paste", "tap OK", "tap Inner");
+            Assert.Equal(new[] { "note.txt" }, Directory.GetFileSystemEntries(Path.Combine(Books, "Inner")).Select(Path.GetFileName));
+
+            Device.Do("hold Inner", "tap Delete");
+            Directory.Delete(Path.Combine(Books, "Inner"), true);
+            Device.Do("tap OK");
+            Assert.Contains(Phone.Toasts, t => t.StartsWith("Error:Could not find"));
+        }
+
+        [Fact]
+        public void StorageThatCannotBeListedStillOpensTheBrowser()
+        {
+            Device.Boot();
+            Phone.Prefs.Edit().PutString("foldersoft", "Download").Commit();
+            Phone.Launch();
+            Directory.Delete(Device.Storage, true);
+            Device.Do("menu Files", "back", "back");
+            Assert.IsType<com.jalletix.prog.MainActivity>(Phone.Top);
         }
 
         [Fact]
