@@ -13,6 +13,7 @@ using Android.Net;
 using Android.Content.Res;
 using Android.Util;
 using AndroidX.AppCompat.App;
+using AndroidX.Core.Content;
 using Android.Views;
 using FB2Library.Elements;
 using AndroidX.RecyclerView.Widget;
@@ -422,26 +423,27 @@ namespace com.jalletix.prog
                 string ext = System.IO.Path.GetExtension(fileOpen.Name);
 
                 Intent intent = new Intent(Intent.ActionView);
+                intent.AddFlags(ActivityFlags.GrantReadUriPermission);
 
 
                 if (ext == ".jpg" || ext == ".jpeg" || ext == ".png" || ext == ".bmp")
                 {
-                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), "image/*");
+                    intent.SetDataAndType(FileProvider.GetUriForFile(this, PackageName + ".fileprovider", new Java.IO.File(fileOpen.Path)), "image/*");
 
                 }
                 else if (ext == ".mpeg" || ext == ".mp4")
                 {
-                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), "video/*");
+                    intent.SetDataAndType(FileProvider.GetUriForFile(this, PackageName + ".fileprovider", new Java.IO.File(fileOpen.Path)), "video/*");
                 }
 
                 else if (ext == ".mp3")
                 {
-                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), "audio/*");
+                    intent.SetDataAndType(FileProvider.GetUriForFile(this, PackageName + ".fileprovider", new Java.IO.File(fileOpen.Path)), "audio/*");
                 }
 
                 if (ext == ".docx" || ext == ".doc" || ext == ".xlsx" || ext == ".xls" || ext == ".txt")
                 {
-                    intent.SetDataAndType(Uri.FromFile(new Java.IO.File(fileOpen.Path)), Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(ext.Substring(1)));
+                    intent.SetDataAndType(FileProvider.GetUriForFile(this, PackageName + ".fileprovider", new Java.IO.File(fileOpen.Path)), Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(ext.Substring(1)));
                 }
 
                 StartActivityForResult(intent, READ_REQUEST_CODE);

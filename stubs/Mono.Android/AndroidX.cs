@@ -1,4 +1,4 @@
-// Stand-in for the AndroidX bindings (AppCompat, RecyclerView) on the stand-in device.
+// Stand-in for the AndroidX bindings (AppCompat, RecyclerView, Core's FileProvider) on the stand-in device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,23 @@ namespace AndroidX.AppCompat.App
 {
     public class AppCompatActivity : Android.App.Activity
     {
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    // Hands other apps a content: address of a file under the storage, as the manifest's provider (external-path "storage") shares it.
+    public static class FileProvider
+    {
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            string root = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
+            if (!file.AbsolutePath.StartsWith(root + "/"))
+            {
+                throw new Java.Lang.Exception("Failed to find configured root that contains " + file.AbsolutePath);
+            }
+            return Android.Net.Uri.Parse("content://" + authority + "/storage" + file.AbsolutePath.Substring(root.Length));
+        }
     }
 }
 

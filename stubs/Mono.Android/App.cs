@@ -65,6 +65,8 @@ namespace Android.Net
 
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
 
+        public static Uri Parse(string uriString) => new Uri(uriString);
+
         public override string ToString() => text;
     }
 }
@@ -167,6 +169,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
+        GrantReadUriPermission = 1,
         ClearTask = 0x8000
     }
 
@@ -230,6 +233,8 @@ namespace Android.Content
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
         public Intent SetFlags(ActivityFlags flags) => this;
+
+        public Intent AddFlags(ActivityFlags flags) => this;
 
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
