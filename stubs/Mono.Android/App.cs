@@ -63,8 +63,6 @@ namespace Android.Net
 
         public static Uri FromParts(string scheme, string ssp, string fragment) => new Uri(scheme + ":" + ssp + (fragment == null ? "" : "#" + fragment));
 
-        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
-
         public static Uri Parse(string uriString) => new Uri(uriString);
 
         public override string ToString() => text;
@@ -141,14 +139,9 @@ namespace Android.Content.Res
     {
         public class NotFoundException : Java.Lang.Exception
         {
-            readonly string message;
-
-            public NotFoundException(string message)
+            public NotFoundException(string message) : base(message)
             {
-                this.message = message;
             }
-
-            public override string Message => message;
         }
 
         public AssetManager Assets { get; } = new AssetManager();

@@ -53,10 +53,6 @@ namespace Java.Lang
 
     public class Throwable : System.Exception
     {
-        public Throwable()
-        {
-        }
-
         public Throwable(string message) : base(message)
         {
         }
@@ -64,10 +60,6 @@ namespace Java.Lang
 
     public class Exception : Throwable
     {
-        public Exception()
-        {
-        }
-
         public Exception(string message) : base(message)
         {
         }
