@@ -39,9 +39,9 @@ namespace com.jalletix.prog
         public void ExpandMove(List<int> ListPosition, ExpandableListView expandable, LinearLayout gridLayout, ObjectWorkNode groups)
         {
 
-            int ee = groups.ArrayNode.IndexOf(groups.ArrayNode.Where(x => x.ID == ListPosition[0]).ToArray()[0]);
+            int index = groups.ArrayNode.IndexOf(groups.ArrayNode.Where(x => x.ID == ListPosition[0]).ToArray()[0]);
 
-            IList<ObjectWorkNode> childresult = new List<ObjectWorkNode> { groups.ArrayNode[ee] };
+            IList<ObjectWorkNode> childresult = new List<ObjectWorkNode> { groups.ArrayNode[index] };
 
             CustExpListViewServer SecondLevelexplv = new CustExpListViewServer(Activity);
             SecondLevelexplv.SetAdapter(new ExpListAdapterServer(Activity, childresult, expandable, gridLayout, false));
@@ -52,7 +52,7 @@ namespace com.jalletix.prog
             {
 
 
-                ExpandMove(ListPosition, expandable, gridLayout, groups.ArrayNode[ee]);
+                ExpandMove(ListPosition, expandable, gridLayout, groups.ArrayNode[index]);
 
             }
 

@@ -139,7 +139,7 @@ namespace com.jalletix.prog
         }
 
         [Obsolete]
-        public async void ReadFb2Open(JasonRead userList, string content,
+        public async void ReadFb2Open(JasonRead answer, string content,
            Context context, ISharedPreferences prefs)
         {
             try
@@ -159,12 +159,12 @@ namespace com.jalletix.prog
                     WidthStr = context.Resources.DisplayMetrics.WidthPixels,
                 };
 
-                using (Stream inputStream = new MemoryStream(userList.Book[0].Content))
+                using (Stream inputStream = new MemoryStream(answer.Book[0].Content))
                 using (var archive = new ZipArchive(inputStream, ZipArchiveMode.Read, false, Encoding.GetEncoding(866)))
                 {
                     foreach (var file in archive.Entries)
                     {
-                        switch (userList.Book[0].NameType)
+                        switch (answer.Book[0].NameType)
                         {
                             case ".fb2":
                                 using (Stream entryStream = file.Open())
@@ -174,7 +174,7 @@ namespace com.jalletix.prog
                                 //размер чтения
                                 Fb2Help = new Fb2Html(context, (FB2Library.FB2File)FB2File, stylePage)
                                 {
-                                    FileName = userList.Book[0].BookName,
+                                    FileName = answer.Book[0].BookName,
                                     SizePref = 8
                                 };
                                 Fb2Help.SetHtmlText();
@@ -199,7 +199,7 @@ namespace com.jalletix.prog
                                 EpubHtml EpubHelp = new EpubHtml(context,
                                     (EpubSharp.EpubBook)FB2File, stylePage)
                                 {
-                                    FileName = userList.Book[0].BookName,
+                                    FileName = answer.Book[0].BookName,
                                     SizePref = 8,
                                 };
                                 EpubHelp.SetHtmlText();
@@ -227,13 +227,13 @@ namespace com.jalletix.prog
                 dateWork.SaveItemHistory(new History()
                 {
                     DateOpen = DateTime.Now,
-                    KeyBook = userList.Book[0].BookName,
-                    NameBook = userList.Book[0].BookName,
+                    KeyBook = answer.Book[0].BookName,
+                    NameBook = answer.Book[0].BookName,
                     DirName = "Https",
                     ImageBook = Fb2Help.ImageByte,
                     XDocumentFb2 = content,
-                    TypeName = userList.Book[0].NameType,
-                    BookId = userList.Book[0].Id,
+                    TypeName = answer.Book[0].NameType,
+                    BookId = answer.Book[0].Id,
                     Description = Fb2Help.Description,
                 });
             }

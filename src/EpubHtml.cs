@@ -100,14 +100,14 @@ namespace com.jalletix.prog
 
                 string styleElement = "img {display: inline-block;  max-width: 300px; } div { text-align: justify; line-height:" + (sizeFont * 1.2) + "em; }  p { display: block; margin-top: 1em; margin-bottom: 0.2em; margin-left: 0.2em; margin-right: 0.2em; font-size: "+sizeFont+"em; font-family: "+stylePage.FontName+"; color: "+stylePage.ColorFont+"; text-indent:  0.2em;}";
 
-                string result = "";
+                string script = "";
                 List<string> stringArray = new List<string>{"<script type = \"text/javascript\" >",
                    @" function showCountRows(nameFile) { var oRows = document.getElementById('tbl') ; document.body.scrollTop = document.body.scrollHeight; document.documentElement.scrollTop = document.documentElement.scrollHeight; var cs = getComputedStyle(oRows, null); var str = Math.ceil((parseFloat(oRows.clientHeight)/" + Convert.ToDecimal(globalPreferences.GetInt("AvailHeight", 0)).ToString() + ")*" + context.Resources.DisplayMetrics.Density + "); var lh = (" + Convert.ToDecimal(globalPreferences.GetInt("AvailHeight", 0)).ToString() + "*parseFloat(str))/" + context.Resources.DisplayMetrics.Density + "-parseFloat(cs.lineHeight); var hpage = " + Convert.ToDecimal(globalPreferences.GetInt("AvailHeight", 0)).ToString() + "; document.getElementById('tbl').style.height = lh + 'px'; Android.RowsStr(parseFloat(oRows.clientHeight), nameFile,document.body.scrollHeight,str,hpage); return true;}",
                 "</script>"};
 
-                foreach (string IS in stringArray)
+                foreach (string line in stringArray)
                 {
-                    result += IS;
+                    script += line;
                 }
                 var string_title = "";
                 keyName = "nnn";
@@ -117,17 +117,17 @@ namespace com.jalletix.prog
                 string onLoadBody = "<body onload=\"showCountRows('" + this.FileName + "')\">";
                 string content = $"<!DOCTYPE html><html xmlns=\"http://www.w3.org/1999/xhtml\"><head><style type=\"text/css\">{styleElement}</style>\n</head>\n{onLoadBody}<center><h2><font color=\"#008000\">{string_title}</font></h2>\n{""}</center>\n<div class=\"blocktext\" id=\"tbl\">";
                 titleHtmlContent = $"<!DOCTYPE html><html xmlns=\"http://www.w3.org/1999/xhtml\"><head><style type=\"text/css\">{styleElement}</style></head>{onLoadBody}<center></center><div class=\"blocktext\" id=\"tbl\">";
-                endHtml = $"<a style=\"color: {stylePage.ColorFoneKey};\"><font size=\"{(sizeFont * 0.05)}em\">endItemContext</font></a></div></body>{result}</html>";
+                endHtml = $"<a style=\"color: {stylePage.ColorFoneKey};\"><font size=\"{(sizeFont * 0.05)}em\">endItemContext</font></a></div></body>{script}</html>";
 
                 txtAll.AppendLine(content);
                 txtAll.AppendLine($"<a style=\"color: {stylePage.ColorFoneKey};\"><font size=\"{(sizeFont * 0.05)}em\">title</font></a>");
 
-                foreach (EpubTextFile hymlOne in htmlContent)
+                foreach (EpubTextFile htmlFile in htmlContent)
                 {
 
-                    EpubChapter result1 = chaptersAll.Find(obj => obj.FileName == hymlOne.FileName);
+                    EpubChapter chapter = chaptersAll.Find(obj => obj.FileName == htmlFile.FileName);
 
-                    if (result1 != null)
+                    if (chapter != null)
                     {
                         if (countChar > 0)
                         {
@@ -141,19 +141,19 @@ namespace com.jalletix.prog
                         countChar = 0;
                         txtAll.AppendLine(titleHtmlContent);
                         keyName = "key" + (ContentBook.Count + 1) + "key";
-                        contentName = result1.Title.ToString();
+                        contentName = chapter.Title.ToString();
 
                         ContentBook.Add(new Contents()
                         {
                             KeyBook = this.FileName,
                             Key = keyName,
-                            Name = result1.Title.ToString(),
-                            Type = result1.GetType().ToString()
+                            Name = chapter.Title.ToString(),
+                            Type = chapter.GetType().ToString()
                         });
 
                         txtAll.AppendLine($"<a style=\"color: {stylePage.ColorFoneKey};\"><font size=\"{(sizeFont * 0.05)}em\">{keyName}</font></a>");
                     }
-                    AddPage(hymlOne);
+                    AddPage(htmlFile);
                 }
 
                 txtAll.AppendLine(endHtml);
@@ -192,7 +192,7 @@ namespace com.jalletix.prog
 
         }
 
-        private void AddPage(EpubTextFile hymlOne)
+        private void AddPage(EpubTextFile htmlFile)
         {
 
 
@@ -202,18 +202,18 @@ namespace com.jalletix.prog
             try
             {
 
-                if (hymlOne.TextContent.IndexOf("<img") != -1)
+                if (htmlFile.TextContent.IndexOf("<img") != -1)
                 {
 
                     Regex r = new Regex("src=[\"']([^\"']*?)\\.jpg", RegexOptions.IgnoreCase);
 
-                    MatchCollection matches = r.Matches(hymlOne.TextContent);
+                    MatchCollection matches = r.Matches(htmlFile.TextContent);
 
                     if (matches.Count > 0)
                     {
                         foreach (Match match in matches)
                         {
-                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + hymlOne.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
+                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + htmlFile.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
 
                             var arrayFiltered = imageBit.Find(obj => obj.BinaryKey == key);
 
@@ -228,13 +228,13 @@ namespace com.jalletix.prog
                     }
                     r = new Regex("src=[\"']([^\"']*?)\\.png", RegexOptions.IgnoreCase);
 
-                    matches = r.Matches(hymlOne.TextContent);
+                    matches = r.Matches(htmlFile.TextContent);
 
                     if (matches.Count > 0)
                     {
                         foreach (Match match in matches)
                         {
-                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + hymlOne.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
+                            key = Uri.UnescapeDataString(new Uri(new Uri("file:///" + htmlFile.FileName), match.Value.Substring(5, (match.Value.Length - 5))).AbsolutePath.TrimStart('/'));
 
                             var arrayFiltered = imageBit.Find(obj => obj.BinaryKey == key);
 
@@ -248,7 +248,7 @@ namespace com.jalletix.prog
                 }
 
                 Regex rh1 = new Regex("<h1(.*?)>(.*?)</h1>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                MatchCollection matchesh1 = rh1.Matches(hymlOne.TextContent);
+                MatchCollection matchesh1 = rh1.Matches(htmlFile.TextContent);
 
 
 
@@ -263,7 +263,7 @@ namespace com.jalletix.prog
 
 
                 Regex rh2 = new Regex("<h2(.*?)>(.*?)</h2>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                MatchCollection matchesh2 = rh2.Matches(hymlOne.TextContent);
+                MatchCollection matchesh2 = rh2.Matches(htmlFile.TextContent);
 
 
 
@@ -279,7 +279,7 @@ namespace com.jalletix.prog
 
 
                 Regex rh3 = new Regex("<h3(.*?)>(.*?)</h3>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                MatchCollection matchesh3 = rh3.Matches(hymlOne.TextContent);
+                MatchCollection matchesh3 = rh3.Matches(htmlFile.TextContent);
                 if (matchesh3.Count > 0)
                 {
                     foreach (Match match in matchesh3)
@@ -290,12 +290,12 @@ namespace com.jalletix.prog
                     }
                 }
 
-                Regex rh4 = new Regex("<p(.*?)>(.*?)</p>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                MatchCollection matchesh4 = rh4.Matches(hymlOne.TextContent);
+                Regex rp = new Regex("<p(.*?)>(.*?)</p>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                MatchCollection matchesp = rp.Matches(htmlFile.TextContent);
 
-                if (matchesh4.Count > 0)
+                if (matchesp.Count > 0)
                 {
-                    foreach (Match match in matchesh4)
+                    foreach (Match match in matchesp)
                     {
 
                         pageItems[match.Index] = match.Value;

@@ -156,11 +156,11 @@ namespace com.jalletix.prog
         
         private void GetChildViewHelper(int groupPosition, int childPosition,out string path,  out string Value , out bool isFile, out long lenght)
         {
-            var qtemp = groups[groupPosition].ArrayNode.FindAll(obj => obj.Parent == groups[groupPosition].Path).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.Name).ToList();
-            path = qtemp[childPosition].Path;
-            Value = qtemp[childPosition].Name;
-            isFile = qtemp[childPosition].IsFile;
-            lenght= qtemp[childPosition].Lenght;
+            var children = groups[groupPosition].ArrayNode.FindAll(obj => obj.Parent == groups[groupPosition].Path).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.Name).ToList();
+            path = children[childPosition].Path;
+            Value = children[childPosition].Name;
+            isFile = children[childPosition].IsFile;
+            lenght= children[childPosition].Lenght;
 
         }
 

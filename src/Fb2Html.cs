@@ -106,7 +106,7 @@ namespace com.jalletix.prog
                         (sizeFont * 1.2).ToString() + "em; }  h2  { line-height: 1.5; }  p { display: block; margin-top: 1em; margin-bottom: 0.2em; margin-left: 0.2em; margin-right: 0.2em; " +
                         "font-size: " + sizeFont.ToString() + "em; " + "font-family: " + stylePage.FontName + "; " + "color: " + stylePage.ColorFont + "; text-indent:  0.2em;}";
 
-                    string scrt = "";
+                    string script = "";
 
                     var list = new List<string>
                     {
@@ -121,8 +121,8 @@ namespace com.jalletix.prog
                             @"</script>",
                     };
 
-                    foreach (string buttonComps in list)
-                        scrt += buttonComps;
+                    foreach (string line in list)
+                        script += line;
 
                     string titleString = "";
 
@@ -153,7 +153,7 @@ namespace com.jalletix.prog
                     String.Format(@"<!DOCTYPE html><html xmlns=""http://www.w3.org/1999/xhtml""><head><style type=""text/css"">{0}</style></head>{1}" +
                                 "<center></center>" + @"<div class=""blocktext"" id=""tbl"">", cssStyle, bodyTag);
 
-                    endHtml = String.Format("<a style=\"color: {0};\"><font size=\"{1}em\">endItemContext</font></a></div></body>{2}</html>", stylePage.ColorFoneKey, sizeFont * 0.05, scrt);
+                    endHtml = String.Format("<a style=\"color: {0};\"><font size=\"{1}em\">endItemContext</font></a></div></body>{2}</html>", stylePage.ColorFoneKey, sizeFont * 0.05, script);
 
                     txtAll.AppendLine(stringHtmlHeadStartContent);
 

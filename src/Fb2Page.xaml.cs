@@ -29,7 +29,7 @@ namespace com.jalletix.prog
         private string path;
         private Context context;
         
-        private CustomWebView customerWebView;
+        private CustomWebView customWebView;
         private int height = 0;
         private int width = 0;
 
@@ -72,7 +72,7 @@ namespace com.jalletix.prog
             try
             {
                 Stream stream = new MemoryStream();
-                DataWork dateWork = new DataWork();
+                DataWork dataWork = new DataWork();
              
                 if (path == "file///android_asset/")
                 {
@@ -117,7 +117,7 @@ namespace com.jalletix.prog
                 };
                
 
-                customerWebView = new CustomWebView
+                customWebView = new CustomWebView
                 {
                     FindScrollY =prefs.GetInt(fileName+ "_Now",0) ,
                     Uri =fb2HtmlMemory.HtmLString ,
@@ -132,11 +132,11 @@ namespace com.jalletix.prog
                 };
 
                
-                customerWebView.TappedOrClickEvent += NavigationVisible;
+                customWebView.TappedOrClickEvent += NavigationVisible;
 
-              customerWebView.TappedOrClickOther += NavigationTapp;
+              customWebView.TappedOrClickOther += NavigationTapp;
               this.Padding = new Thickness(1, 1, 1, 1);
-                frameWeb.Content = customerWebView;
+                frameWeb.Content = customWebView;
                 
 
                 this.bodyGaride.Children.Add(frameWeb);
@@ -144,12 +144,12 @@ namespace com.jalletix.prog
                 
                 Grid.SetColumnSpan(frameWeb, 2);
 
-                customerWebView.FindAllAsyncCommand.Invoke();
+                customWebView.FindAllAsyncCommand.Invoke();
 
                 bodyGaride.RowDefinitions[0].Height = new GridLength(100, GridUnitType.Star);
                 bodyGaride.RowDefinitions[1].Height = new GridLength(0, GridUnitType.Star);
 
-                dateWork.SaveItemHistory(new History{ 
+                dataWork.SaveItemHistory(new History{ 
                     DateOpen=DateTime.Now,
                     KeyBook=fileName,
                     DirName=path,
@@ -166,7 +166,7 @@ namespace com.jalletix.prog
         private void NavigationVisible(object sender, EventArgs e)
         {
 
-            if (customerWebView.NavigateVisible == 1 && !NavigationPage.GetHasNavigationBar(this))
+            if (customWebView.NavigateVisible == 1 && !NavigationPage.GetHasNavigationBar(this))
             {
                 if (prefs.GetInt(fileName.Trim() + "_Hight", 0) != 0)
                 {
@@ -192,11 +192,11 @@ namespace com.jalletix.prog
 
         private void OnValueChanged(object sender, ValueChangedEventArgs e)
         {
-            if (customerWebView.FindScrollY != (int)e.NewValue)
+            if (customWebView.FindScrollY != (int)e.NewValue)
             {
-                customerWebView.FindScrollY = (int)e.NewValue;
+                customWebView.FindScrollY = (int)e.NewValue;
 
-                customerWebView.FindAllAsyncCommand.Invoke();
+                customWebView.FindAllAsyncCommand.Invoke();
 
                 int availHeight = prefs.GetInt("AvailHeight", 0);
 
@@ -256,7 +256,7 @@ namespace com.jalletix.prog
 
             alert.SetPositiveButton(context.GetString(Resource.String.btn_OK), (senderObj, e) =>
             {
-                customerWebView.FindString = edittext.Text;
+                customWebView.FindString = edittext.Text;
                 NavigationVisible(null, null);
             });
 
@@ -299,7 +299,7 @@ namespace com.jalletix.prog
 
         private void OnClickListener(object sender, DialogClickEventArgs e)
         {
-            customerWebView.FindString = ContentBook[e.Which].Key;
+            customWebView.FindString = ContentBook[e.Which].Key;
             NavigationVisible(null, null);
         }
 
@@ -307,7 +307,7 @@ namespace com.jalletix.prog
         void SliderStart()
         {
             slider.Maximum = prefs.GetInt(fileName.Trim() + "_Hight", 0);
-            slider.Value = customerWebView.FindScrollY;
+            slider.Value = customWebView.FindScrollY;
 
             int availHeight = prefs.GetInt("AvailHeight", 0);
 

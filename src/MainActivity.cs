@@ -56,7 +56,7 @@ namespace com.jalletix.prog
             RecyclerAdapterHistory adapter = new RecyclerAdapterHistory(this, layoutManager);
             if (orientation == LinearLayoutManager.Horizontal)
             {
-                adapter.ClickItem += (sender, e) => OpenItem(adapter.ListItems[e.Threshold]);
+                adapter.ClickItem += (sender, e) => OpenItem(adapter.ListItems[e.Position]);
             }
             else
             {
@@ -64,7 +64,7 @@ namespace com.jalletix.prog
                 {
                     if (e.TouchEvent.Event.Action == MotionEventActions.Up)
                     {
-                        OpenItem(adapter.ListItems[e.Threshold]);
+                        OpenItem(adapter.ListItems[e.Position]);
                     }
                 };
             }
@@ -72,7 +72,7 @@ namespace com.jalletix.prog
             {
                 if (e.ItemEventArgsItem.Item.ItemId == Resource.Id.itemDelete)
                 {
-                    new DataWork().DeleteItem(adapter.ListItems[e.Threshold].Id);
+                    new DataWork().DeleteItem(adapter.ListItems[e.Position].Id);
                     ShowHistory();
                 }
             };

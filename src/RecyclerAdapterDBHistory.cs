@@ -24,7 +24,7 @@ namespace com.jalletix.prog
         // заданному тексту.
         // В этом примере вы передаем целочисленную позицию, которая была
         // сохранена во время жеста касания для широковещательной передачи.
-        public int Threshold { get; set; }
+        public int Position { get; set; }
 
         public View.TouchEventArgs TouchEvent { get; set; }
     }
@@ -36,7 +36,7 @@ namespace com.jalletix.prog
         // заданному тексту.
         // В этом примере вы передаем целочисленную позицию, которая была
         // сохранена во время жеста касания для широковещательной передачи.
-        public int Threshold { get; set; }
+        public int Position { get; set; }
 
         public PopupMenu.MenuItemClickEventArgs ItemEventArgsItem { get; set; }
     }
@@ -48,7 +48,7 @@ namespace com.jalletix.prog
         // заданному тексту.
         // В этом примере вы передаем целочисленную позицию, которая была
         // сохранена во время жеста касания для широковещательной передачи.
-        public int Threshold { get; set; }
+        public int Position { get; set; }
 
         public EventArgs EventArgsItem { get; set; }
     }
@@ -132,7 +132,7 @@ namespace com.jalletix.prog
 
                 imageView1.Click += (sender, e) =>
                 {
-                    OnClickItem(new ClicktArgsItem { Threshold = (int)((View)sender).Tag, EventArgsItem = e });
+                    OnClickItem(new ClicktArgsItem { Position = (int)((View)sender).Tag, EventArgsItem = e });
                 };
             }
 
@@ -297,12 +297,12 @@ namespace com.jalletix.prog
                 // внутри него вызовем делегат, который мы передали этому 
                 // методу конструктора ViewHolder.
                 mMainView.Touch += (s, e) => {
-                    listener(new TouchEventArgsItem { Threshold = AdapterPosition, TouchEvent = e });
+                    listener(new TouchEventArgsItem { Position = AdapterPosition, TouchEvent = e });
                 };
                 this.popupMenu = popupMenu1;
                 this.popupMenu.MenuItemClick += (s, e) =>
                 {
-                    menulistener(new MenuItemEventArgsItem { Threshold = AdapterPosition, ItemEventArgsItem = e });
+                    menulistener(new MenuItemEventArgsItem { Position = AdapterPosition, ItemEventArgsItem = e });
                 };
             }
         }

@@ -12,15 +12,15 @@ namespace com.jalletix.prog
 {
    public class TextAll
     {
-        private ISpanned _name;
+        private ISpanned _contentText;
         private string _title;
 
         private Java.Lang.ICharSequence _textFormatted;
         private Double _textSize;
         public ISpanned ContentText
         {
-            get { return _name; }
-            set { _name = value; }
+            get { return _contentText; }
+            set { _contentText = value; }
         }
 
         public string Title

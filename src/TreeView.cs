@@ -31,7 +31,7 @@ namespace com.jalletix.prog
         Java.IO.File files;
         Java.IO.File dirstorage;
         static readonly int READ_REQUEST_CODE = 101;
-        static long back_pressed;
+        static long touchDownTime;
         static bool touchLong = false;
         static readonly int MANAGER_EXTERNAL_STORAGE = 1002;
         CopyFiles operFile;
@@ -145,11 +145,11 @@ namespace com.jalletix.prog
             switch (e.Action)
             {
                 case MotionEventActions.Down:
-                    back_pressed = Java.Lang.JavaSystem.CurrentTimeMillis();
+                    touchDownTime = Java.Lang.JavaSystem.CurrentTimeMillis();
                     touchLong = false;
                     break;
                 case MotionEventActions.Up:
-                    if (back_pressed + 800 > Java.Lang.JavaSystem.CurrentTimeMillis())
+                    if (touchDownTime + 800 > Java.Lang.JavaSystem.CurrentTimeMillis())
                     {
                         touchLong = false;
                     }
@@ -734,14 +734,14 @@ namespace com.jalletix.prog
                         case 1:
                             {
                                
-                                Perebor_updates(operFile.NameAll, Path.Combine(files.Path, operFile.NameFile));
+                                CopyDirectory(operFile.NameAll, Path.Combine(files.Path, operFile.NameFile));
 
                                 break;
                             }
                         case 2:
                             {
 
-                                Perebor_updates(operFile.NameAll, Path.Combine(files.Path, operFile.NameFile));
+                                CopyDirectory(operFile.NameAll, Path.Combine(files.Path, operFile.NameFile));
 
                                 System.IO.Directory.Delete(operFile.NameAll,true);
 
@@ -791,7 +791,7 @@ namespace com.jalletix.prog
             ChangesExpandable(files);
         }
 
-       private void Perebor_updates(string begin_dir, string end_dir)
+       private void CopyDirectory(string begin_dir, string end_dir)
         {
 
             System.IO.DirectoryInfo begin = new System.IO.DirectoryInfo(begin_dir);
@@ -814,7 +814,7 @@ namespace com.jalletix.prog
                     System.IO.Directory.CreateDirectory(Path.Combine(end_dir, directory.Name));
                 }
 
-                Perebor_updates(directory.FullName, Path.Combine(end_dir, directory.Name));
+                CopyDirectory(directory.FullName, Path.Combine(end_dir, directory.Name));
             }
         }
 
@@ -849,13 +849,13 @@ namespace com.jalletix.prog
 
                         IEnumerable<Java.IO.File> listCatalog = dirstorage.ListFiles() ?? new Java.IO.File[0];
 
-                        foreach (var ffix in listCatalog)
+                        foreach (var file in listCatalog)
                         {
 
 
-                            if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf" || ffix.Path.EndsWith(".epub"))))
+                            if (!file.IsFile || (file.IsFile && (file.Path.Substring(file.Path.Trim().Length - 4, 4) == ".fb2" || file.Path.Substring(file.Path.Trim().Length - 4, 4) == ".pdf" || file.Path.EndsWith(".epub"))))
                             {
-                                listFolder.Add(new TextViewTreeFiles(ffix.Path, ffix.Parent, ffix.IsFile, ffix.Name, ffix.Length()));
+                                listFolder.Add(new TextViewTreeFiles(file.Path, file.Parent, file.IsFile, file.Name, file.Length()));
                             }
 
 
@@ -869,13 +869,13 @@ namespace com.jalletix.prog
                         if (fileSelect.ListFiles() != null)
                         {
 
-                            foreach (var ffix in fileSelect.ListFiles())
+                            foreach (var file in fileSelect.ListFiles())
                             {
 
 
-                                if (!ffix.IsFile || (ffix.IsFile && (ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".fb2" || ffix.Path.Substring(ffix.Path.Trim().Length - 4, 4) == ".pdf" || ffix.Path.EndsWith(".epub")) ))
+                                if (!file.IsFile || (file.IsFile && (file.Path.Substring(file.Path.Trim().Length - 4, 4) == ".fb2" || file.Path.Substring(file.Path.Trim().Length - 4, 4) == ".pdf" || file.Path.EndsWith(".epub")) ))
                                 {
-                                    listFolder.Add(new TextViewTreeFiles(ffix.Path, ffix.Parent, ffix.IsFile, ffix.Name, ffix.Length()));
+                                    listFolder.Add(new TextViewTreeFiles(file.Path, file.Parent, file.IsFile, file.Name, file.Length()));
                                 }
 
                             }

@@ -39,7 +39,7 @@ namespace com.jalletix.prog
             Settings.DomStorageEnabled = true;
             LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             RemoveJavascriptInterface("Android");
-            AddJavascriptInterface(new JsObjectStr(context) { IdContext = IdContent, Position = position }, "Android");
+            AddJavascriptInterface(new JsObjectStr(context) { IdContent = IdContent, Position = position }, "Android");
         }
 
         public WebViewMyClass(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -63,8 +63,8 @@ namespace com.jalletix.prog
         [Obsolete]
         public override void FindAllAsync(string find)
         {
-            ISharedPreferences e = PreferenceManager.GetDefaultSharedPreferences(conText);
-            IdContent = e.GetInt($"{FileName}_Chapter", 0);
+            ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(conText);
+            IdContent = prefs.GetInt($"{FileName}_Chapter", 0);
             base.FindAllAsync(find);
         }
 
@@ -95,7 +95,7 @@ namespace com.jalletix.prog
         private readonly Android.App.ProgressDialog dialogPr;
         private readonly Context mContext;
 
-        public int IdContext { get; set; }
+        public int IdContent { get; set; }
         public int Position { get; set; }
 
         public JsObjectStr(Context c)
@@ -129,7 +129,7 @@ namespace com.jalletix.prog
                 //записали размер полезного экрана
                 prefs.Edit().PutInt($"{file.Trim()}_Hight", Convert.ToInt32(Convert.ToDecimal(sizeHight) * Convert.ToDecimal(prefs.GetInt("AvailHeight", 0)) / 640)).Commit();
                 //записали текущую главу книги
-                prefs.Edit().PutInt($"{file.Trim()}_Chapter", IdContext).Commit();
+                prefs.Edit().PutInt($"{file.Trim()}_Chapter", IdContent).Commit();
                 //высота страницы в пикселах на устройстве (Math.Floor используем для стабильности)
                 webView.HightContent = (float)Math.Floor(height * mContext.Resources.DisplayMetrics.Density);
                 webView.StrContent = str;
