@@ -13,7 +13,7 @@ using Android.Runtime;
 
 namespace com.jalletix.prog
 {
-    public class JasonRead
+    public class JsonRead
     {
         public int Success { get; set; }
         public string Message { get; set; }

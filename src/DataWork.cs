@@ -139,7 +139,7 @@ namespace com.jalletix.prog
         }
 
         [Obsolete]
-        public async void ReadFb2Open(JasonRead answer, string content,
+        public async void ReadFb2Open(JsonRead answer, string content,
            Context context, ISharedPreferences prefs)
         {
             try

@@ -48,7 +48,7 @@ namespace com.jalletix.prog
                 Toast.MakeText(this, GetString(Resource.String.errorOpen), ToastLength.Short).Show();
                 return;
             }
-            new DataWork().ReadFb2Open(JsonConvert.DeserializeObject<JasonRead>(content), content, this, PreferenceManager.GetDefaultSharedPreferences(this));
+            new DataWork().ReadFb2Open(JsonConvert.DeserializeObject<JsonRead>(content), content, this, PreferenceManager.GetDefaultSharedPreferences(this));
         }
     }
 }

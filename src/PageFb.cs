@@ -41,7 +41,7 @@ namespace com.jalletix.prog
                 if (filePath == "Https")
                 {
                     //книга библиотеки сервера: ответ сервера сохранён в истории
-                    var answer = JsonConvert.DeserializeObject<JasonRead>(new DataWork().database.Table<History>().First(h => h.KeyBook == fileName).XDocumentFb2);
+                    var answer = JsonConvert.DeserializeObject<JsonRead>(new DataWork().database.Table<History>().First(h => h.KeyBook == fileName).XDocumentFb2);
                     using (var archive = new ZipArchive(new MemoryStream(answer.Book[0].Content), ZipArchiveMode.Read, false, Encoding.GetEncoding(866)))
                     {
                         path = Path.Combine(CacheDir.AbsolutePath, fileName + fileType);

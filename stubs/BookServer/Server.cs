@@ -93,7 +93,7 @@ namespace BookServer
             }
         }
 
-        // The answer of a JasonRead: one BookServer whose Content is a zip of the file.
+        // The answer of a JsonRead: one BookServer whose Content is a zip of the file.
         private static object Book(string folder, string id)
         {
             (TreeViewBookServer node, FileSystemInfo info) = Tree(folder).Find(e => e.Node.IsFile == 1 && e.Node.ID.ToString() == id);
