@@ -20,15 +20,13 @@ namespace com.jalletix.prog
         public ConnectServer(Dictionary<string, string> bookInsert, Context context)
         {
             HttpClientHandler httpClientHandler = new HttpClientHandler();
-            HttpClient client = new HttpClient(httpClientHandler)
+            Client = new HttpClient(httpClientHandler)
             {
                 BaseAddress = new Uri(context.GetString(Resource.String.UrlAddress))
             };
             // Create request body
             string json = JsonConvert.SerializeObject(bookInsert);
-            StringContent content = new StringContent(json, Encoding.UTF8, "application/json");
-            Client = client;
-            ContentJson = content;
+            ContentJson = new StringContent(json, Encoding.UTF8, "application/json");
         }
         public async Task<string> JsonContent()
         {

@@ -90,11 +90,11 @@ namespace com.jalletix.prog
         public static readonly BindableProperty FileNameProperty = BindableProperty.Create(propertyName: "FileName", returnType: typeof(string), declaringType: typeof(CustomWebView), defaultValue: default(string));
         public static readonly BindableProperty FindStringProperty = BindableProperty.Create(propertyName: "FindString", returnType: typeof(string), declaringType: typeof(CustomWebView), defaultValue: default(string));
 
-        public static readonly BindableProperty FindScrollYProperty = BindableProperty.Create(propertyName: "FindScrollY", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: (int)0);
+        public static readonly BindableProperty FindScrollYProperty = BindableProperty.Create(propertyName: "FindScrollY", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: 0);
         public static readonly BindableProperty UriTypeProperty = BindableProperty.Create(propertyName: "UriType", returnType: typeof(string), declaringType: typeof(CustomWebView), defaultValue: default(string));
-        public static readonly BindableProperty HeightPropertyActive = BindableProperty.Create(propertyName: "HeightActive", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: (int)0);
-        public static readonly BindableProperty WidthPropertyActive = BindableProperty.Create(propertyName: "WidthActive", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: (int)0);
-        public static readonly BindableProperty NavigatePropertyVisible = BindableProperty.Create(propertyName: "NavigateVisible", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: (int)0);
+        public static readonly BindableProperty HeightPropertyActive = BindableProperty.Create(propertyName: "HeightActive", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: 0);
+        public static readonly BindableProperty WidthPropertyActive = BindableProperty.Create(propertyName: "WidthActive", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: 0);
+        public static readonly BindableProperty NavigatePropertyVisible = BindableProperty.Create(propertyName: "NavigateVisible", returnType: typeof(int), declaringType: typeof(CustomWebView), defaultValue: 0);
         public static BindableProperty RefreshCommandProperty = BindableProperty.Create(
             propertyName: "RefreshCommand",
             returnType: typeof(Action),

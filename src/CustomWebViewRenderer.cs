@@ -151,7 +151,7 @@ namespace com.jalletix.prog
                             if (AvailHeight != 0)
                             {
                                 //НАЧАЛО
-                                var NextValues = (int)Control.ScrollY - AvailHeight;
+                                var NextValues = Control.ScrollY - AvailHeight;
                                 if (NextValues > 0)
                                 {
                                     Control.ScrollY = NextValues;
@@ -167,7 +167,7 @@ namespace com.jalletix.prog
                             if (AvailHeight != 0)
                             {
                                 //В КОНЕЦ
-                                var NextValues = (int)Control.ScrollY + AvailHeight;
+                                var NextValues = Control.ScrollY + AvailHeight;
                                 if (NextValues < MaxRows)
                                 {
                                     Control.ScrollY = NextValues;

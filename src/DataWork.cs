@@ -144,7 +144,6 @@ namespace com.jalletix.prog
         {
             try
             {
-                DataWork dateWork = this;
                 Fb2Html Fb2Help = new Fb2Html();
                 object FB2File;
                 string[] colorArray = context.Resources.GetStringArray(Resource.Array.Colour_Background_Page);
@@ -224,7 +223,7 @@ namespace com.jalletix.prog
                     }
                 }
 
-                dateWork.SaveItemHistory(new History()
+                SaveItemHistory(new History()
                 {
                     DateOpen = DateTime.Now,
                     KeyBook = answer.Book[0].BookName,

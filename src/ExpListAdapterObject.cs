@@ -33,7 +33,6 @@ namespace com.jalletix.prog
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
         {
 
-            var group = (int)GetGroup(groupPosition);
             var view = convertView;
             if (view == null)
                 view = context.LayoutInflater.Inflate(Resource.Layout.people_layout2, null);

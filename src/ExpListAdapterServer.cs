@@ -52,7 +52,7 @@ namespace com.jalletix.prog
 
             if (groups[groupPosition].ParentID != -1)
             {
-                OnGroupCollButton(((LinearLayout)gridLayout).ChildCount - 1, groupPosition, false);
+                OnGroupCollButton(gridLayout.ChildCount - 1, groupPosition, false);
             }
             else
             {
@@ -70,34 +70,33 @@ namespace com.jalletix.prog
 
             if (click)
             {
-                for (int i = ((LinearLayout)gridLayout).ChildCount - 1; i > index; i--)
+                for (int i = gridLayout.ChildCount - 1; i > index; i--)
                 {
-                    ((LinearLayout)gridLayout).RemoveViewAt(i);
+                    gridLayout.RemoveViewAt(i);
                 }
             }
             else
             {
-                ((LinearLayout)gridLayout).RemoveViewAt(index);
+                gridLayout.RemoveViewAt(index);
             }
 
-            if (((LinearLayout)gridLayout).ChildCount - 1 == 0)
+            if (gridLayout.ChildCount - 1 == 0)
             {
                 LinearLayout.LayoutParams LLParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent);
-                ((LinearLayout)gridLayout).GetChildAt(0).LayoutParameters = LLParams;
+                gridLayout.GetChildAt(0).LayoutParameters = LLParams;
             }
             else
             {
-                LinearLayout.LayoutParams LLParams = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent) { Weight = 900 / (((LinearLayout)gridLayout).ChildCount - 1) };
+                LinearLayout.LayoutParams LLParams = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent) { Weight = 900 / (gridLayout.ChildCount - 1) };
 
-                for (int i = 1; i < ((LinearLayout)gridLayout).ChildCount; i++)
+                for (int i = 1; i < gridLayout.ChildCount; i++)
                 {
-                    ((LinearLayout)gridLayout).GetChildAt(i).LayoutParameters = LLParams;
+                    gridLayout.GetChildAt(i).LayoutParameters = LLParams;
                 }
 
             }
 
             int root = this.groups[groupPosition].ParentID;
-            IList<TreeViewBookServer> mm = this.groups[groupPosition].ListObject;
             var result = this.groups[groupPosition].ListObject.Where(r => r.ID == root && r.IsFile == 0);
 
             this.groups.Clear();
@@ -130,7 +129,6 @@ namespace com.jalletix.prog
 
             try
             {
-                int path = (int)GetGroup(groupPosition);
                 if (convertView == null)
                 {
                     view = context.LayoutInflater.Inflate(Resource.Layout.node_file_type, null);

@@ -467,12 +467,12 @@ namespace com.jalletix.prog
         private void SubTitleItem(SubTitleItem itemTitle)
         {
 
-            for (int j = 0; j < ((ParagraphItem)itemTitle).ParagraphData.Count; j++)
+            for (int j = 0; j < itemTitle.ParagraphData.Count; j++)
             {
-                if (((ParagraphItem)itemTitle).ParagraphData[j].GetType().ToString() == "FB2Library.Elements.SimpleText" &&
-                    ((ParagraphItem)itemTitle).ParagraphData[j].ToString().Trim() != "")
+                if (itemTitle.ParagraphData[j].GetType().ToString() == "FB2Library.Elements.SimpleText" &&
+                    itemTitle.ParagraphData[j].ToString().Trim() != "")
                 {
-                    txtAll.AppendLine("<br><p><b>" + HtmlText(((SimpleText)((ParagraphItem)itemTitle).ParagraphData[j]).Text.Trim()) + "</b></p><br>");
+                    txtAll.AppendLine("<br><p><b>" + HtmlText(((SimpleText)itemTitle.ParagraphData[j]).Text.Trim()) + "</b></p><br>");
                 }
             }
         }

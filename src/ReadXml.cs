@@ -36,8 +36,7 @@ namespace com.jalletix.prog
                 var xmlDoc = new XmlDocument();
                 xmlDoc.Load(route);
                 var theme = xmlDoc.SelectSingleNode("//data").SelectNodes("theme")[OrderId];
-                var thema = new ThemaBooks(theme);
-                return thema;
+                return new ThemaBooks(theme);
             }
             catch (XmlException e)
             {

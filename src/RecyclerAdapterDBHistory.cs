@@ -78,8 +78,7 @@ namespace com.jalletix.prog
             try
             {
                 this.orientation = layoutManager.Orientation;
-                DataWork dateWork = new DataWork();
-                ListItems = dateWork.database.Table<History>().OrderByDescending(x => x.DateOpen).ToList();
+                ListItems = new DataWork().database.Table<History>().OrderByDescending(x => x.DateOpen).ToList();
                 this.mContext = mContext;
 
                 prefs = PreferenceManager.GetDefaultSharedPreferences(this.mContext);

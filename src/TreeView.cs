@@ -398,8 +398,7 @@ namespace com.jalletix.prog
                 if (ext == ".fb2" || ext == ".pdf" || ext == ".epub")
                 {
 
-                    var open=new OpenBook(this, fileOpen.Name, fileOpen.Parent + "/", ext);
-                    open.Run();
+                    new OpenBook(this, fileOpen.Name, fileOpen.Parent + "/", ext).Run();
                 }
                 else
                 {
