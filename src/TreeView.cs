@@ -64,7 +64,7 @@ namespace com.jalletix.prog
                 RequestPermissions(new string[] {
                 Android.Manifest.Permission.ReadExternalStorage,
                 Android.Manifest.Permission.WriteExternalStorage,
-                Android.Manifest.Permission.ManageExternalStorage}, 101 );
+                Android.Manifest.Permission.ManageExternalStorage}, READ_REQUEST_CODE );
                 if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.Q)
                 {
                     if (!prefs.All.ContainsKey("MANAGER_EXTERNAL_STORAGE") || prefs.GetInt("MANAGER_EXTERNAL_STORAGE", 0) != MANAGER_EXTERNAL_STORAGE)
