@@ -109,11 +109,11 @@ namespace com.jalletix.prog
             expandable.ExpandGroup(0);
         }
 
-        void GetChildViewHelper(int groupPosition, int childPosition, out int path, out string Value, out int isFile, out string newType)
+        void GetChildViewHelper(int groupPosition, int childPosition, out int id, out string Value, out int isFile, out string newType)
         {
             var arrayChild = groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
 
-            path = arrayChild[childPosition].ID;
+            id = arrayChild[childPosition].ID;
             Value = arrayChild[childPosition].NameContent;
             isFile = arrayChild[childPosition].IsFile;
 
@@ -181,7 +181,7 @@ namespace com.jalletix.prog
             View view = convertView;
 
 
-            int path;
+            int id;
             string Value;
 
             int isFile = 0;
@@ -204,7 +204,7 @@ namespace com.jalletix.prog
             }
             else
             {
-                GetChildViewHelper(groupPosition, childPosition, out path, out Value, out isFile, out newType);
+                GetChildViewHelper(groupPosition, childPosition, out id, out Value, out isFile, out newType);
 
 
                 view = context.LayoutInflater.Inflate(Resource.Layout.node_file, null);

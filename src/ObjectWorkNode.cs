@@ -38,8 +38,8 @@ namespace com.jalletix.prog
             var result = lList.FindAll((obj) => obj.ParentID == id);
             for (int i = 0; i < result.Count; i++)
             {
-                var rc1 = lList.FindAll((obj) => obj.ParentID == result[i].ID);
-                if (rc1.Count != 0)
+                var child = lList.FindAll((obj) => obj.ParentID == result[i].ID);
+                if (child.Count != 0)
                 {
                     ArrayNode.Add(new ObjectWorkNode(result[i].ID, result[i].ParentID, result[i].NameContent, result[i].IsFile, result[i].TypeFile, result[i].TypeFileName, result[i].Description, lList, result[i].DeleteBook, 1));
                 }

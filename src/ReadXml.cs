@@ -32,9 +32,9 @@ namespace com.jalletix.prog
             try
             {
                 int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
-                using XmlReader route = Res.GetXml(myResource);
+                using XmlReader reader = Res.GetXml(myResource);
                 var xmlDoc = new XmlDocument();
-                xmlDoc.Load(route);
+                xmlDoc.Load(reader);
                 var theme = xmlDoc.SelectSingleNode("//data").SelectNodes("theme")[OrderId];
                 return new ThemaBooks(theme);
             }
@@ -54,9 +54,9 @@ namespace com.jalletix.prog
             try
             {
                 int myResource = Res.GetIdentifier(FileXml, "xml", PackageName);
-                using XmlReader route = Res.GetXml(myResource);
+                using XmlReader reader = Res.GetXml(myResource);
                 var xmlDoc = new XmlDocument();
-                xmlDoc.Load(route);
+                xmlDoc.Load(reader);
                 var nodes = xmlDoc.SelectNodes("//data")[OrderId].SelectNodes("item");
                 foreach (XmlElement xnode in nodes)
                 {
