@@ -109,9 +109,15 @@ namespace com.jalletix.prog
             expandable.ExpandGroup(0);
         }
 
+        //дети группы в порядке показа: папки, затем файлы, по имени
+        public List<ObjectWorkNode> ChildNodes(int groupPosition)
+        {
+            return groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
+        }
+
         void GetChildViewHelper(int groupPosition, int childPosition, out int id, out string Value, out int isFile, out string newType)
         {
-            var arrayChild = groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
+            var arrayChild = ChildNodes(groupPosition);
 
             id = arrayChild[childPosition].ID;
             Value = arrayChild[childPosition].NameContent;
@@ -188,7 +194,7 @@ namespace com.jalletix.prog
 
             string newType = "";
 
-            var arrayChild = groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
+            var arrayChild = ChildNodes(groupPosition);
 
             if (arrayChild[childPosition].IsFile == 0)
             {
@@ -244,7 +250,7 @@ namespace com.jalletix.prog
 
         public override int GetChildrenCount(int groupPosition)
         {
-            var arrayChild = groups[groupPosition].ArrayNode.Where(obj => obj.ParentID == groups[groupPosition].ID).OrderBy(obj => obj.IsFile).ThenBy(obj => obj.NameContent).ToList();
+            var arrayChild = ChildNodes(groupPosition);
             return arrayChild.Count;
         }
         public override int GroupCount

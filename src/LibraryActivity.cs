@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.App;
 using Android.OS;
 using Android.Preferences;
@@ -40,8 +39,7 @@ namespace com.jalletix.prog
         [Obsolete]
         private async void OpenBook(object sender, ExpandableListView.ChildClickEventArgs e)
         {
-            ObjectWorkNode group = ((ExpListAdapterServer)expandable.ExpandableListAdapter).ArrayNode[e.GroupPosition];
-            ObjectWorkNode book = group.ArrayNode.Where(x => x.ParentID == group.ID).OrderBy(x => x.IsFile).ThenBy(x => x.NameContent).ToList()[e.ChildPosition];
+            ObjectWorkNode book = ((ExpListAdapterServer)expandable.ExpandableListAdapter).ChildNodes(e.GroupPosition)[e.ChildPosition];
             string content = await new ConnectServer(new Dictionary<string, string> { { "Query", "Book" }, { "ID", book.ID.ToString() } }, this).JsonContent();
             if (content == null)
             {
